@@ -1,0 +1,16 @@
+using System.Windows;
+using JalteLor.Control;
+
+
+namespace JalteLor
+{
+    class Startup : Application
+    {
+        public Startup()
+        {
+            
+        }
+
+    }
+
+}
