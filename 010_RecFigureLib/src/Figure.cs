@@ -58,7 +58,7 @@ namespace RecFigureLib
             m_type = FIGURE_TYPE.OTHER;
         }
 
-        public Figure(List<Line> lines)
+        public Figure(List<Line> lines) : this()
         {
             // Copies the list so the caller can change its own list without affecting this figure.
             // The Line objects themselves are still shared.
@@ -443,7 +443,7 @@ namespace RecFigureLib
         // 调整p2 的坐标
         // 保证p1 p2 x y坐标至少有一个相等
         // 误差在 30个像素之内
-        public static bool adjust_point_coord(Point p1, Point p2)
+        public static bool adjust_point_coord(Point p1, ref Point p2)
         {
             double abs_x = Math.Abs(p1.X - p2.X);
             double abs_y = Math.Abs(p1.Y - p2.Y);

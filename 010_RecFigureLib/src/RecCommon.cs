@@ -1223,22 +1223,22 @@ namespace RecFigureLib
             }
             // type 1 is a horizontal fit measured by y distance, type 2 a vertical fit measured by
             // x distance, and type 3 a sloped line.
-            if (covXY == 0)
-            {
-                b = ySum;
-                type = 1;
-            }
-            else if (varX == 0)
+            if (varX == 0)
             {
                 b = xSum;
                 type = 2;
             }
+            else if (covXY == 0)
+            {
+                b = ySum;
+                type = 1;
+            }
             else
             {
                 type = 3;
+                k = covXY / varX;
+                b = ySum - k * xSum;
             }
-            k = covXY / varX;
-            b = ySum - k * xSum;
             foreach (Point p in points)
             {
                 length = getPointToLineDis(p, k, b, type);
