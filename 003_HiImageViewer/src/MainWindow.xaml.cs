@@ -17,7 +17,6 @@ using System.Text;
 using System.Windows.Input;
 using System.Windows.Threading;
 using System.Windows.Media.Effects;
-using AppContainers;
 
 namespace HiImageViewer
 {
@@ -93,6 +92,11 @@ namespace HiImageViewer
             screenWidth = Win32Api.GetDeviceCaps(dc11, 118);
             HwndSource source = PresentationSource.FromVisual(this) as HwndSource;
             if (source != null) source.AddHook(DeveiceChanged);
+
+            // Receives the picture lists sent over UDP on ConnectPort.
+            recThread = new Thread(ReceiveData);
+            recThread.IsBackground = true;
+            recThread.Start();
 
             //增加定时器执行
             DispatcherTimer _myTime = new DispatcherTimer();
