@@ -15,7 +15,6 @@ using Album.util;
 using System.Windows.Threading;
 using WPFMediaKit.DirectShow.Controls;
 using Album.customXaml;
-using Microsoft.Surface.Presentation.Input;
 using Album.customEnum;
 using Microsoft.Surface.Presentation;
 
@@ -153,7 +152,6 @@ namespace Album
                 // ".gz", and a name with no dot gives "".
                 string ext = filename.LastIndexOf(".") >= 0 ? filename.Substring(filename.LastIndexOf(".")).ToLower() : "";
                 ImgControl ic = new ImgControl();
-                ic.Name = filename;
                 ic.imgLabel.Visibility = Visibility.Visible;
                 ic.imgLabel.Foreground = Brushes.Black;
                 ic.imgLabel.Text = filename;//文件名显示

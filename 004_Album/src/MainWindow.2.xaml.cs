@@ -1,9 +1,7 @@
 using Album;
 using Album.customEnum;
-using Album.customServer;
 using Album.customXaml;
 using Album.util;
-using AlbumTools.util;
 using System;
 using System.IO;
 using System.Linq;
@@ -13,10 +11,9 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Controls.Primitives;
-using Album.util.InheritClass;
+using static Album.util.InheritClass;
 using System.Collections.Generic;
 using System.Windows.Markup;
-using QuareFen.util;
 
 namespace Album
 {

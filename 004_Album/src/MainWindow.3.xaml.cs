@@ -133,9 +133,8 @@ namespace Album
             }
             else
             {
-                // A cut enables paste only for videos outside search. Otherwise paste keeps its
-                // previous state.
-                if (tempCopyFilepath != null && tempCopyFilepath.Count != 0 && fileType == FileType.VIDEO && currentSearch == false)
+                // A cut enables paste outside search. Otherwise paste keeps its previous state.
+                if (tempCopyFilepath != null && tempCopyFilepath.Count != 0 && currentSearch == false)
                 {
                     editPaste.IsEnabled = true;
                 }
@@ -153,6 +152,8 @@ namespace Album
             {
                 return;
             }
+            // The target is the open album, which setLayOut records in selectFolder.
+            currentFile = selectFolder;
 
             System.Security.AccessControl.DirectorySecurity dirs = new System.Security.AccessControl.DirectorySecurity(currentFile.Trim(), System.Security.AccessControl.AccessControlSections.Access);
             // A folder whose access rules are protected from inheritance is refused. In that

@@ -61,8 +61,7 @@ namespace Album
             try
             {
 
-                // Only the time-line and waterfall layouts are rebuilt. In any other layout the
-                // handler still attaches to the current page.
+                // Only the time-line and waterfall layouts are rebuilt, which lists the new album.
                 if (layoutType == LayoutType.ALBUM_TIME_LINE)
                 {
                     albumTimeLine_Click(null, null);
@@ -72,60 +71,6 @@ namespace Album
                     albumWaterFall_Click(null, null);
 
 
-                EventHandler action = new EventHandler((tt, ee) =>
-                {
-                    // Current_PageType must be a List<MyItem> here, or the cast throws inside the
-                    // AfterLoaded handler.
-                    for (int i = 0; i < ((List<MyItem>)Current_PageType).Count; i++)
-                    {
-                        if (((List<MyItem>)Current_PageType)[i].fileInfo.FullName.Equals(tempFile))
-                        {
-                            // For example, saveId "5" at 14:03:09 gives "514-03-09". A new name on
-                            // each refresh can differ from the last one only by the time.
-                            String StrID = ((List<MyItem>)Current_PageType)[i].saveId + DateTime.Now.ToString("HH-mm-ss");
-                            // XamlWriter.Save keeps neither event handlers nor the runtime-only
-                            // fields, so the click delegate, type and check state are read first
-                            // and put back after the item is rebuilt by XamlReader.Parse.
-                            String elemstr = System.Windows.Markup.XamlWriter.Save(((List<MyItem>)Current_PageType)[i]);
-
-                            String tempStrId = ((photoSave)((List<MyItem>)Current_PageType)[i].saveItem).Name;
-
-
-                            MyItem.ITEMCLICK tempMC = ((List<MyItem>)Current_PageType)[i].itemClick;
-
-
-                            LayoutType tttype = ((List<MyItem>)Current_PageType)[i].getMyItemType();
-                            Boolean isCheck = ((List<MyItem>)Current_PageType)[i].isChecked;
-                            String PathType = ((List<MyItem>)Current_PageType)[i].itemImage.getTheTypeOfImage();
-                            if (((List<MyItem>)Current_PageType)[i].saveItem.GetType() == typeof(photoSave))
-                            {
-                                ((List<MyItem>)Current_PageType)[i].itemClick -= new MyItem.ITEMCLICK(smallPhoto_click);
-                                ((List<MyItem>)Current_PageType)[i].itemClick += new MyItem.ITEMCLICK(file_click);
-                            }
-                            ((List<MyItem>)Current_PageType)[i] = (MyItem)System.Windows.Markup.XamlReader.Parse(elemstr);
-                            ((List<MyItem>)Current_PageType)[i].setType(tttype);
-                            ((List<MyItem>)Current_PageType)[i].fileInfo = new FileInfo(tempFile);
-                            ((List<MyItem>)Current_PageType)[i].itemImage.path = new FileInfo(tempFile).FullName;
-                            ((List<MyItem>)Current_PageType)[i].saveItem.Name = StrID;
-                            ((List<MyItem>)Current_PageType)[i].itemImage.getTheTypeOfImage();
-                            // For photoSave items, the delegate captured before the rebuild is
-                            // restored. Removing file_click before adding it stops the handler
-                            // from being attached a second time when tempMC already holds it.
-                            if (((List<MyItem>)Current_PageType)[i].saveItem.GetType() == typeof(photoSave))
-                            {
-                                ((List<MyItem>)Current_PageType)[i].itemClick = tempMC;
-                            }
-                            ((List<MyItem>)Current_PageType)[i].itemClick -= new MyItem.ITEMCLICK(file_click);
-                            ((List<MyItem>)Current_PageType)[i].itemClick += new MyItem.ITEMCLICK(file_click);
-                            ((List<MyItem>)Current_PageType)[i].isChecked = isCheck;
-                        }
-                    }
-
-                });
-                // The handler runs only once the new layout has loaded and filled
-                // Current_PageType. Exceptions thrown inside it are not caught by this try,
-                // because it runs later.
-                Current_PageType.AfterLoaded += action;
             }
             catch (Exception ex)
             {
@@ -283,11 +228,11 @@ namespace Album
             DialogYesOrNo dyn = new DialogYesOrNo();
             // Nothing is deleted until the user confirms. Cancel only resets the buttons and
             // clears the selection.
-            dyn.sure += new DialogYesOrNo.SUREORCANCLE((tt, ee) =>
+            dyn.sure += new DialogYesOrNo.SUREORCANCLE(() =>
             {
                 DeleItems(e);
             });
-            dyn.cancel += new DialogYesOrNo.SUREORCANCLE((tt, ee) =>
+            dyn.cancel += new DialogYesOrNo.SUREORCANCLE(() =>
             {
                 SingleButtonClick();
                 ClearALLSelectAndSingleSelect();

@@ -14,12 +14,11 @@ using System.Windows.Interop;
 using System.Windows.Threading;
 using System.Web;
 using Album.common;
-using Album.customControl;
 using Album.customEnum;
 using Album.customXaml;
 using Album.UI;
 using Album.util;
-using ICSharpCode.SharpZipLib.Checksums;
+using ICSharpCode.SharpZipLib.Checksum;
 using ICSharpCode.SharpZipLib.Zip;
 using System.Linq;
 
@@ -75,6 +74,7 @@ namespace Album
                 return;
             }
 
+            Directory.CreateDirectory(Environment.CurrentDirectory + "\\TempCache");
             String destPath = Environment.CurrentDirectory + "\\TempCache\\" + Guid.NewGuid().ToString() + ".zip";
             ZipFileFromFilesPath(path, destPath, 6);
 
@@ -302,7 +302,7 @@ namespace Album
                             string exeDir = Path.GetDirectoryName(exePath);
                             // cd /d also switches drive. Both lines go to the same cmd.exe, so
                             // share.jar is resolved relative to exeDir.
-                            RunCmd("cd /d \"" + exeDir + "\"", "javaw -Dfile.encoding=uft-8 -jar share.jar");
+                            RunCmd("cd /d \"" + exeDir + "\"", "javaw -Dfile.encoding=utf-8 -jar share.jar");
                         }
                         else
                         {
@@ -445,7 +445,10 @@ namespace Album
             {
                 MyNotification.getInstence().showMessage(msg, this);
             }
-            MyNotification.getInstence().showErrorMessage(msg, this);
+            else
+            {
+                MyNotification.getInstence().showErrorMessage(msg, this);
+            }
         }
         
 
@@ -501,6 +504,15 @@ namespace Album
                 timer.IsEnabled = false;
                 timer = null;
             }
+        }
+
+        /// <summary>
+        /// 单击计时结束：停止计时并清零点击次数
+        /// </summary>
+        private void doubleClickTimer_Tick(DispatcherTimer timer)
+        {
+            timer.IsEnabled = false;
+            clickTimes = 0;
         }
 
         //单选关联的图片

@@ -4,11 +4,6 @@ namespace Album
     using Album.customXaml;
     using Album.UI;
     using Album.util;
-    using Album.util.Log;
-    using QuareFen.cons;
-    using QuareFen.service;
-    using QuareFen.utils;
-    using QuareFen.windows;
     using System;
     using System.Collections.Generic;
     using System.Linq;

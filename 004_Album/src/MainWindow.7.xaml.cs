@@ -1,13 +1,10 @@
 using Album.common;
 using Album.customEnum;
 using Album.customXaml;
-using Album.customXaml.scatterview;
 using Album.util;
-using AlbumUtility;
 using Microsoft.Surface;
 using Microsoft.Surface.Presentation;
 using Microsoft.Surface.Presentation.Controls;
-using Microsoft.Surface.Presentation.Input;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -8,26 +8,17 @@ using System.Windows.Threading;
 using Microsoft.Surface.Presentation.Controls;
 using Album.util;
 using Album.customXaml;
-using Album.util.InheritClass;
-using FilterEditor;
+using static Album.util.InheritClass;
 using System.Net;
 using System.Linq;
 using System.Text;
 using System.Net.Sockets;
 using Album.customEnum;
-using Gif.Components;
 using System.Windows.Interop;
-using Microsoft.Surface.Presentation.Input;
 using System.Windows.Documents;
 using Album.common;
 using System.Net.NetworkInformation;
-using Album.controller;
-using Album.util.xyq.model;
-using Album.util.widget;
 using System.Diagnostics;
-using Album.interf;
-using Album.view.common;
-using Album.erweimaProtocolProcess;
 using System.Windows.Media.TextFormatting;
 namespace Album
 {
@@ -38,7 +29,7 @@ namespace Album
             CommonMethods.SetStoryboard(editOpen,
                                             "/drawable/ic_edit_open.png", this, null);
             List<MyItem> list;
-            if (layoutType == LayoutType.ALBUM_CONTENT || layoutType == LayoutType.ALBUM_WATERFALL)
+            if (layoutType == LayoutType.ALBUM_CONTENT || layoutType == LayoutType.ALBUM_WATERFALL || layoutType == LayoutType.ALBUM_TIME_LINE)
             {
                 if (currentSelectItem != null)
                 {

@@ -35,6 +35,7 @@ namespace Album
         #endregion
 
         #region 泛型支持
+        private List<FileInfo> _L_FInfo;
         public List<FileInfo> L_FInfo
         {
             get { return _L_FInfo; }
@@ -94,6 +95,14 @@ namespace Album
             LogHelper.WriteLog("时间2" + DateTime.Now.ToString());
         }
 
+        /// <summary>
+        /// 显示错误提示
+        /// </summary>
+        private void ErrorTips(string msg, MyNotification mn)
+        {
+            mn.showErrorMessage(msg, this);
+        }
+
         private AForge.Video.DirectShow.FilterInfoCollection getVideoDevices()
         {
             AForge.Video.DirectShow.FilterInfoCollection videoDevices = new AForge.Video.DirectShow.FilterInfoCollection(AForge.Video.DirectShow.FilterCategory.VideoInputDevice);
@@ -112,7 +121,7 @@ namespace Album
         {
             // Clear first so pressing select-all again does not add the same items twice.
             CurrentMultSelectItem.Clear();
-            foreach (var item in myRes.GetData(Current_PageType))
+            foreach (var item in Current_PageType.myRes)
             {
 
                 item.setShowCb(true);
@@ -123,7 +132,7 @@ namespace Album
 
         private void Button_CancelAll(object sender, RoutedEventArgs e)
         {
-            foreach (var item in myRes.GetData(Current_PageType))
+            foreach (var item in Current_PageType.myRes)
             {
                 item.setChecked(false);
             }

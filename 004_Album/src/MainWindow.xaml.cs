@@ -18,16 +18,12 @@ using Album.common;
 using Album.util;
 using System.Diagnostics;
 using System.Net;
-using IrisCapture;
-using Album.service;
-using QuareFen;
 using System.Windows.Threading;
 using System.Timers;
-using Album.util.InheritClass;
+using static Album.util.InheritClass;
 using System.ComponentModel;
 
 using System.Windows.Controls.Primitives;
-using Album.keywordsearchUtils;
 using System.Threading;
 using System.Net.Sockets;
 using System.Net.NetworkInformation;
@@ -50,7 +46,7 @@ namespace Album
         private int driverElement;
         int clickTimes = 0;
         private object _currentSelectItem;
-        public object currentSelectItem
+        public dynamic currentSelectItem
         {
 
             // The edit bar is updated before the field is assigned, so handlers that fire while it
@@ -187,7 +183,7 @@ namespace Album
         //search
         private string changeText = "";
         public string selectFolder = "";
-        public object Current_PageType = null;
+        public dynamic Current_PageType = null;
 
         public double AlbumTimeLine_XOffset { set; get; }
 
@@ -250,6 +246,8 @@ namespace Album
 
             ShowTimeLine_Button.Checked += RadioGroupCheckChanged;
             ShowWaterFall_Button.Checked += RadioGroupCheckChanged;
+            // U盘插拔（WM_DEVICECHANGE）
+            System.Windows.Interop.HwndSource.FromHwnd(new System.Windows.Interop.WindowInteropHelper(this).Handle).AddHook(DeveiceChanged);
 
 
             // Two-way binding through the converter: toggling the button shows or hides

@@ -1,11 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using Album.bll;
-using Album.view;
 using Album.util;
-using Album.entity;
-using Album.comm;
-using HiT.ComClient;
 
 
 namespace Album

@@ -17,7 +17,7 @@ using System.Configuration;
 using System;
 using Album.customEnum;
 using Win32API;
-using Album.util.InheritClass;
+using static Album.util.InheritClass;
 using Bitmap = System.Drawing.Bitmap;
 namespace Album.common
 {
@@ -589,7 +589,7 @@ namespace Album.common
         /// Shows the pressed image for 0.1 s, then reverts and raises Completed, if one was given.
         /// Returns true in every case; failures are only logged.
         /// </summary>
-        public static bool SetStoryboard(System.Windows.Controls.Image img, string PressImg_AbsolutePath, FrameworkElement Container, EventHandler Completed)
+        public static bool SetStoryboard(System.Windows.Controls.Image img, string PressImg_AbsolutePath, FrameworkElement Container, EventHandler Completed = null)
         {
             try
             {

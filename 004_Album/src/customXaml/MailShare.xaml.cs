@@ -323,7 +323,9 @@ namespace Album.customXaml
 
         private void Grid_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            this.Close();
+            // Only a click on the dimmed backdrop itself closes; clicks inside the dialog bubble here too.
+            if (e.OriginalSource == backGrid)
+                this.Close();
         }
 
         /// <summary>
@@ -341,9 +343,7 @@ namespace Album.customXaml
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            settings.MouseUp += settingGrid_MouseDown;
             send.MouseDown += sendGrid_TouchDown;
-            closeIv.MouseUp += Image_MouseDown;
             Setup setup = (Setup)System.Configuration.ConfigurationManager.GetSection("setup");
             this.sendPersonTb.Text = setup.MailAddress;
             this.receivePersonTb.Text = "";
@@ -495,7 +495,7 @@ namespace Album.customXaml
                     // TestNetwork throws when the probe fails or the port is not a number; the
                     // outer catch then ends this thread without calling onResult, so the loading
                     // view stays up.
-                    TestNetwork("smtp.163.com", port);
+                    TestNetwork(mailSendServer, port);
                     System.Timers.Timer sendTimer;//发送定时器
                     sendTimer = new System.Timers.Timer();
                     // The timer fires once on a thread-pool thread; Stop runs first so the 10 ms
@@ -591,7 +591,7 @@ namespace Album.customXaml
                     Thread.Sleep(100);
                     // Close runs first, so Window_Closed has already cleared the singleton before
                     // listeners hear the result.
-                    opreateFinish(info, false);
+                    opreateFinish(info, true);
                 }));
             }
             else

@@ -1,6 +1,6 @@
 using Album.common;
 using Album.util;
-using Album.util.InheritClass;
+using static Album.util.InheritClass;
 
 using Microsoft.Win32;
 
@@ -24,7 +24,6 @@ using System.Windows.Threading;
 
 using Win32API;
 
-using WPFMediaKit.DirectShow.MediaPlayers;
 
 using Bitmap = System.Drawing.Bitmap;
 using Graphics = System.Drawing.Graphics;

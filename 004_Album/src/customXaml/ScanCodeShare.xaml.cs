@@ -17,7 +17,6 @@ using System.Windows.Threading;
 using Common;
 using System.Web.Script.Serialization;
 using System.Collections.Generic;
-using Album.customWindow;
 using System.Windows.Controls;
 using RestSharp;
 
@@ -296,7 +295,7 @@ namespace Album.customXaml
                  try
                  {
 
-                     flog = Common.RestfulServiceHelper.syncInvokeIncFile<String>("http://203.0.113.20:80/RestfulServices", "shareWithPicShow.json",
+                     flog = Common.RestfulServiceHelper.syncInvokeIncFile<String>(System.Configuration.ConfigurationManager.AppSettings["ShareIpServiceUrl"], "shareWithPicShow.json",
                         date + "照片分享", Archive);
                      Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
                      {
@@ -348,20 +347,19 @@ namespace Album.customXaml
                try
                {
 
-                   flog = Common.RestfulServiceHelper.syncInvokeIncFile<String>("http://meeting.example/RestfulServices", "shareWithPicShowNew.json",
+                   flog = Common.RestfulServiceHelper.syncInvokeIncFile<String>(System.Configuration.ConfigurationManager.AppSettings["ShareDomainServiceUrl"], "shareWithPicShowNew.json",
                       date + "照片分享", Archive);
                    Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
                     {
-                        if (flog.ToString() != "false")
+                        Common.Response result = flog.ToString() != "false" ? new JavaScriptSerializer().Deserialize<Common.Response>(flog) : null;
+                        if (result != null && result.code == "0")
                         {
-                            JavaScriptSerializer js = new JavaScriptSerializer();
-                            Common.Response result = js.Deserialize<Common.Response>(flog);
                             onSuccess(result.result);
 
                         }
                         else
                         {
-                            // Only the "false" marker sends the upload on to the IP server.
+                            // The "false" marker or a non-zero code sends the upload on to the IP server.
                             // shareByIp then reports failure itself and tries nothing further.
                             shareByIp(flog, date, Archive);
                         }

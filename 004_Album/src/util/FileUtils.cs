@@ -1,6 +1,6 @@
 using Album.customEnum;
 using Album.customXaml;
-using LogHelper;
+using static Album.util.LogHelper;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -582,6 +582,14 @@ namespace Album.util
         return list;
 
         
+        }
+
+        /// <summary>
+        /// 获取根目录下某相册的内容；albumName 为完整路径时根目录被忽略
+        /// </summary>
+        public static List<MyItem> MyItemgetRes(string root, string albumName, FileType fileType)
+        {
+            return MyItemgetRes(Path.Combine(root, albumName), fileType);
         }
 
         /**

@@ -1,0 +1,11 @@
+namespace Album.customXaml
+{
+    /// <summary>
+    /// 邮件分享回调
+    /// </summary>
+    public interface IMailShareCallback
+    {
+        void onStart();
+        void onFail();
+    }
+}
