@@ -4,7 +4,6 @@ using RecFigureLib;
 using log4net;
 using ZalvaLor.Touch;
 using ZalvaLor.Util;
-using ZalvaLor.Handles;
 
 namespace ZalvaLor
 {

@@ -420,7 +420,7 @@ namespace ZalvaLor
 
                         // Direction only records which end came first; both UP and DOWN append a
                         // column.
-                        line_type = LINE_TYPE.DOWN;
+                        line_type = LINE_TYPE.VER_BOTTOM;
                     }
                     else
                     {
@@ -435,7 +435,7 @@ namespace ZalvaLor
                             return false;
                         }
 
-                        line_type = LINE_TYPE.UP;
+                        line_type = LINE_TYPE.VER_TOP;
                     }
                 }
                 else
@@ -467,7 +467,7 @@ namespace ZalvaLor
                                 return false;
                             }
 
-                            line_type = LINE_TYPE.RIGHT;
+                            line_type = LINE_TYPE.HOR_RIGHT;
                         }
                         else
                         {
@@ -481,7 +481,7 @@ namespace ZalvaLor
                                 return false;
                             }
 
-                            line_type = LINE_TYPE.LEFT;
+                            line_type = LINE_TYPE.HOR_LEFT;
                         }
                     }
                     else
@@ -513,13 +513,13 @@ namespace ZalvaLor
                     return false;
                 }
 
-                if (line_type == LINE_TYPE.LEFT || line_type == LINE_TYPE.RIGHT)
+                if (line_type == LINE_TYPE.HOR_LEFT || line_type == LINE_TYPE.HOR_RIGHT)
                 {
                     // New rows and columns take the base cell size, not the size of any widened
                     // cell.
                     insert_rows(this.RowDefinitions.Count, this.MHeight);
                 }
-                else if (line_type == LINE_TYPE.UP || line_type == LINE_TYPE.DOWN)
+                else if (line_type == LINE_TYPE.VER_TOP || line_type == LINE_TYPE.VER_BOTTOM)
                 {
                     insert_cols(this.ColumnDefinitions.Count, this.MWidth);
                 }

@@ -1,4 +1,4 @@
-using GardeFenInkCanvas;
+using static ZalvaLor.GardeFenInkCanvas;
 
 namespace ZalvaLor {
     public class FigureItem {

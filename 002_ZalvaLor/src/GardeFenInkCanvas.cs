@@ -19,9 +19,11 @@ namespace ZalvaLor
     using System.Windows.Shapes;
     using System.Windows.Threading;
 
-    public class GardeFenInkCanvas : Grid, IDrawHandle
+    public partial class GardeFenInkCanvas : Grid, IDrawHandle
     {
-        public enum CurrentSettingMode { WRITE_ERASE, SELECT, SELECT_DELETE, ERASE };
+        // The whiteboard's names for the same modes are aliases at the end; new modes go before MOVE's aliases.
+        public enum CurrentSettingMode { WRITE_ERASE, SELECT, SELECT_DELETE, ERASE, Normal, MOVE, BgSelected,
+            PAINT = WRITE_ERASE, MULTIPLE = WRITE_ERASE, SINGLE = WRITE_ERASE, SINGLEWRITE = WRITE_ERASE, SINGLETOUCH = WRITE_ERASE, PENCIL = WRITE_ERASE, ERASER = ERASE };
 
         private enum OperMode { TOUCH, MOUSE };
 
@@ -416,6 +418,10 @@ namespace ZalvaLor
 
         public CurrentSettingMode CurrSettingMode
         {
+            get
+            {
+                return currSettingMode;
+            }
             set
             {
                 currSettingMode = value;
@@ -909,7 +915,8 @@ namespace ZalvaLor
                             {
                                 if ((currZoomMoveMode == ZoomMoveClass.CurrentZoomMoveMode.ZOOM || currZoomMoveMode == ZoomMoveClass.CurrentZoomMoveMode.ZOOM_MOVE) && !LostRefPoint)
                                 {
-                                    ZoomMoveClass.MoveProcess(lastZoomMoveDevDict, currZoomMoveDevDict, ref moveRefPoint, currPathGrid);
+                                    Vector moved = ZoomMoveClass.MoveProcess(lastZoomMoveDevDict, currZoomMoveDevDict, ref moveRefPoint, currPathGrid);
+                                    moveEvent?.Invoke(moved.X, moved.Y);
                                 }
                                 if (currZoomMoveMode == ZoomMoveClass.CurrentZoomMoveMode.ZOOM || currZoomMoveMode == ZoomMoveClass.CurrentZoomMoveMode.ZOOM_MOVE)
                                 {
@@ -1117,10 +1124,10 @@ namespace ZalvaLor
 
                     List<Point> points = new List<Point>();
                     int countPoint = stroke.StylusPoints.Count;
-                    points.Add(stroke.StylusPoints[0]);
+                    points.Add((Point)stroke.StylusPoints[0]);
                     for (int i = 1; i < countPoint; i++)
                     {
-                        Point p1 = points.Last(), p2 = stroke.StylusPoints[i];
+                        Point p1 = points.Last(), p2 = (Point)stroke.StylusPoints[i];
                         if (RecFigureLib.RecCommon.get_point2point_dis(p1, p2) <= 5)
                             continue;
                         points.Add(p2);
@@ -1189,7 +1196,7 @@ namespace ZalvaLor
                     }
                 }
                 //两路径写入字典集合
-                drawPath(stroke, deviceID);
+                DrawByStrokeType(stroke, deviceID);
             }
             catch (Exception ex)
             {
@@ -2167,7 +2174,7 @@ namespace ZalvaLor
             List<Point> closed_points = null;
             // The stroke's own lines are tried first. Only if they do not close is the recent line
             // history included.
-            if (RecFigureLib.RecCommon.is_closed(figure, ref closed_points))
+            if (RecFigureLib.RecCommon.is_closed(figure, out closed_points))
             {
                 drawfigure(figure, closed_points);
                 return true;
@@ -2175,7 +2182,7 @@ namespace ZalvaLor
 
             //检测多边形再增加组合
             figure = RecFigureLib.RecCommon.find_figure(lines, LastestLineList);
-            if (RecFigureLib.RecCommon.is_closed(figure, ref closed_points))
+            if (RecFigureLib.RecCommon.is_closed(figure, out closed_points))
             {
                 drawfigure(figure, closed_points);
                 return true;
@@ -2238,7 +2245,7 @@ namespace ZalvaLor
         {
             int index = 0;
             Point arrow_p1 = new Point(), arrow_p2 = new Point();
-            bool arrow = RecFigureLib.RecCommon.getArrow(points, ref index, ref arrow_p1, ref arrow_p2);
+            bool arrow = RecFigureLib.RecCommon.getArrow(points, out index, out arrow_p1, out arrow_p2);
             if (arrow)
             {
                 this.draw_arrow(points[0], points[index], arrow_p1, arrow_p2);
@@ -2254,7 +2261,7 @@ namespace ZalvaLor
         {
             Point center = new Point();
             double xr = 0, yr = 0;
-            bool b = RecFigureLib.RecCommon.judge_circle(points, ref center, ref xr, ref yr);
+            bool b = RecFigureLib.RecCommon.judge_circle(points, out center, out xr, out yr);
             if (b)
             {
                 //画圆
@@ -2270,7 +2277,7 @@ namespace ZalvaLor
         {
             Point center = new Point();
             double xr = 0, yr = 0;
-            bool b = RecFigureLib.RecCommon.judge_ellipse(points, ref center, ref xr, ref yr);
+            bool b = RecFigureLib.RecCommon.judge_ellipse(points, out center, out xr, out yr);
             if (b)
             {
                 //画圆
@@ -2665,6 +2672,7 @@ namespace ZalvaLor
                     return true;
                 }
             }
+            errorBack?.Invoke("AddImg failed");
             return false;
         }
 
@@ -3814,6 +3822,7 @@ namespace ZalvaLor
         #region 鼠标触摸事件
         private void GardeFenInkCanvas_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
+            mouseDownEvent?.Invoke();
             if (!IsWriteAble)
             {
                 return;
@@ -3900,6 +3909,7 @@ namespace ZalvaLor
 
         private void GardeFenInkCanvas_PreviewMouseUp(object sender, MouseButtonEventArgs e)
         {
+            mouseUpEvent?.Invoke();
             if (!IsWriteAble)
             {
                 return;
@@ -3939,6 +3949,7 @@ namespace ZalvaLor
         /// </summary>
         private void GardeFenInkCanvas_PreviewTouchDown(object sender, TouchEventArgs e)
         {
+            mouseDownEvent?.Invoke();
             UsingMouseWrite = false;
             SetCursorStatusAction();
             if (!IsWriteAble)
@@ -4040,6 +4051,7 @@ namespace ZalvaLor
 
         private void GardeFenInkCanvas_PreviewTouchUp(object sender, TouchEventArgs e)
         {
+            mouseUpEvent?.Invoke();
             if (!IsWriteAble)
             {
                 return;
@@ -4406,7 +4418,7 @@ namespace ZalvaLor
             }
             if (EraseDeviceCount == 0)
             {
-                if ((IsUsingTouchErase && item.IsEraseModeByTouch(DefaultWidthRatio, EraserActiveSize))
+                if ((IsUsingTouchErase && EraserAndWriteMode && item.IsEraseModeByTouch(DefaultWidthRatio, EraserActiveSize))
                     || currSettingMode == CurrentSettingMode.ERASE)
                 {
                     touchDownErase(item);

@@ -10,12 +10,12 @@ namespace ZalvaLor
     /// Static helpers that make add and remove idempotent, so callers can skip their own existence
     /// checks.
     /// </summary>
-    class HiDictUtil
+    static class HiDictUtil
     {
         /// <summary>
         /// Replaces any existing value for k; unlike Add, a duplicate key never throws.
         /// </summary>
-        public static void RemoveAndAdd<K, V>(IDictionary<K, V> dict, K k, V v)
+        public static void RemoveAndAdd<K, V>(this IDictionary<K, V> dict, K k, V v)
         {
             if (dict.ContainsKey(k))
             {
@@ -24,7 +24,7 @@ namespace ZalvaLor
             dict.Add(k, v);
         }
 
-        public static void RemoveIfExist<K,V>(IDictionary<K, V> dict, K k)
+        public static void RemoveIfExist<K,V>(this IDictionary<K, V> dict, K k)
         {
             if (dict.ContainsKey(k))
             {
@@ -35,7 +35,7 @@ namespace ZalvaLor
         /// <summary>
         /// A null item is ignored rather than passed to the collection.
         /// </summary>
-        public static void RemoveIfExist<T>(ICollection<T> collection, T t) where T : class
+        public static void RemoveIfExist<T>(this ICollection<T> collection, T t) where T : class
         {
             if (null == t)
             {
@@ -51,7 +51,7 @@ namespace ZalvaLor
         /// <summary>
         /// A null element is ignored; removing an element that is not a child does nothing.
         /// </summary>
-        public static void RemoveIfExist<T>(UIElementCollection collection,  T path) where T: UIElement
+        public static void RemoveIfExist<T>(this UIElementCollection collection,  T path) where T: UIElement
         {
             if (null == path)
             {
@@ -63,7 +63,7 @@ namespace ZalvaLor
             }
         }
 
-        public static void AddIfNotExist<T>(ICollection<T> collection, T t) where T : class
+        public static void AddIfNotExist<T>(this ICollection<T> collection, T t) where T : class
         {
             if (null == t)
             {
@@ -80,7 +80,7 @@ namespace ZalvaLor
         /// Despite the name, an existing key has its value overwritten, so this behaves like an
         /// upsert.
         /// </summary>
-        public static void AddIfNotExist<K, V>(IDictionary<K, V> dict, K k, V v)
+        public static void AddIfNotExist<K, V>(this IDictionary<K, V> dict, K k, V v)
         {
 
             if (dict.ContainsKey(k))
@@ -97,7 +97,7 @@ namespace ZalvaLor
         /// Keeps a UIElement from being added twice; a duplicate Add would make WPF throw because
         /// the element already has a parent.
         /// </summary>
-        public static void AddIfNotExist<T>(UIElementCollection collection, T path) where T : UIElement
+        public static void AddIfNotExist<T>(this UIElementCollection collection, T path) where T : UIElement
         {
             if (null == path)
             {

@@ -13,6 +13,11 @@ namespace ZalvaLor
         Image img;
         BitmapImage bi;
 
+        /// <summary>
+        /// The picture's transform when an undo record was taken; drawing the record puts it back.
+        /// </summary>
+        public System.Windows.Media.Matrix imgMatrix = System.Windows.Media.Matrix.Identity;
+
         public Point Center
         {
             get

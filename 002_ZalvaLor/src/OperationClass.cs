@@ -19,7 +19,11 @@ namespace ZalvaLor
         public StrokeCollection strokeCollection;
         public List<ImgClass> imageList;
         public List<ExcelGrid> excel_grids;
+        public List<List<WenLiImage>> wenLiList;
+        public List<RecFigureLib.ControlFigure> figureList;
         public PathGrid pathGrid;
         public string type;
+        /// <summary>Position of the page on the board, for page records ("ADD", "DELETE").</summary>
+        public int gridNum;
     }
 }

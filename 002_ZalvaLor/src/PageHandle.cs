@@ -1,4 +1,5 @@
 using System;
+using ZalvaLor.Util;
 
 namespace ZalvaLor
 {

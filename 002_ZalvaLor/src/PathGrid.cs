@@ -54,7 +54,19 @@ namespace ZalvaLor
             /// <summary>数轴背景图片</summary>
             shuzhou,
             /// <summary>透明</summary>
-            Transparent
+            Transparent,
+            /// <summary>A colour of the board's choice (currBackgroundColor)</summary>
+            COLOR,
+            /// <summary>A picture of the user's choice (currBackImagePath)</summary>
+            CUSTOMIMG,
+            None,
+            Left,
+            // Names the whiteboard's pickers use for the backgrounds above.
+            DEFAULT = defaultImage,
+            First = defaultImage,
+            Second = CUSTOMIMG,
+            Third = COLOR,
+            NONE_BACKGROUND = None
         }
 
         public SelectedBackgroundManage _selectedBackgroundManage;
@@ -97,6 +109,24 @@ namespace ZalvaLor
         /// 保存插入表格内容
         /// </summary>
         public List<ExcelGrid> excel_grids = new List<ExcelGrid>();
+
+        /// <summary>
+        /// Prints of the texture brush, one list per texture stroke
+        /// </summary>
+        public List<List<WenLiImage>> wenLiList = new List<List<WenLiImage>>();
+
+        /// <summary>
+        /// Stock figures put on the page from the shape tool
+        /// </summary>
+        public List<ControlFigure> figureList = new List<ControlFigure>();
+
+        /// <summary>
+        /// Background as the board's config names it: type ("color", "defaultImage",
+        /// "customImage"), colour and picture path. Saved beside each page by SaveBackConfig.
+        /// </summary>
+        public string currBackgroundType = string.Empty;
+        public string currBackgroundColor = string.Empty;
+        public string currBackImagePath = string.Empty;
 
         public int rindex = -1;
 

@@ -220,6 +220,11 @@ namespace ZalvaLor
             Area = 50,
             EraseEx = 0x40,
             Extends = 80,
+            // Fallback of the remote parser for an action it cannot read.
+            NORMAL = -1,
+            // Select leaves the remote codec as Hilight.
+            Select = 4,
+            Hilight = 5,
         }
 
         /// <summary>

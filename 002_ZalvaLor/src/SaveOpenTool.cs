@@ -11,7 +11,7 @@ namespace ZalvaLor
     using System.Windows.Media;
     using System.Windows;
 
-    public class SaveOpenTool
+    public partial class SaveOpenTool
     {
         /// <summary>
         /// Writes the UTF-16 text with no length prefix. ReadBackGround reads a fixed 80-byte block

@@ -3,11 +3,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Web.Script.Serialization;
-using ZalvaLor.WPF.Model;
 using RecFigureLib;
 using ZalvaLor.Util;
-using ZalvaLor.Conf;
-using ZalvaLor.Util.TYetD;
 
 namespace ZalvaLor
 {
@@ -20,8 +17,13 @@ namespace ZalvaLor
         /// Contract for per-page undo, redo and the pan and zoom that the touch code drives; an
         /// implementation must be assigned to OperationClass.toolDef before use.
         /// </summary>
-        OperationColletion UndoStrokeCollection(int pageIndex);
-        OperationColletion GetRedoLast(int pageIndex);
+        /// <summary>
+        /// The newest record of the board's history (all pages, page adds and deletes too), or an
+        /// empty record when there is none.
+        /// </summary>
+        OperationColletion UndoStrokeCollection { get; }
+        /// <summary>The record the next Redo() brings back, or an empty record.</summary>
+        OperationColletion GetRedoLast { get; }
         void Move(PathGrid pathGrid,List<ExcelGrid> excel_grids,double offsetX, double offsetY);
         /// <summary>
         /// Receives the damped per-step factor and a centre point, not the total scale.
@@ -34,5 +36,18 @@ namespace ZalvaLor
         void CleanUndo(int pageIndex);
         bool Undo(int pageIndex);
         bool Redo(int pageIndex);
+        /// <summary>
+        /// Board-wide history, newest first, as the whiteboard's undo and redo buttons use it.
+        /// </summary>
+        bool CanUndo();
+        bool CanRedo();
+        void CleanRedo();
+        void CleanUndo();
+        bool Undo();
+        bool Redo();
+        /// <summary>Records that a page was added ("ADD") or deleted ("DELETE") at position gridNum.</summary>
+        void AddUndoPage(PathGrid pathGrid, string type, int gridNum);
+        /// <summary>The newest content record of the page, or null.</summary>
+        OperationColletion getLastPage(PathGrid pathGrid);
     }
 }

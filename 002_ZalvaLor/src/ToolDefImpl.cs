@@ -16,27 +16,26 @@ namespace ZalvaLor
         /// last.
         /// </summary>
         private Dictionary<int, List<OperationColletion>> undoList = new Dictionary<int, List<OperationColletion>>();
-        public OperationColletion UndoStrokeCollection(int pageIndex)
+        /// <summary>
+        /// The same records over the whole board in the order they were made, plus the page
+        /// records; the newest is last.
+        /// </summary>
+        private List<OperationColletion> history = new List<OperationColletion>();
+        private List<OperationColletion> redoHistory = new List<OperationColletion>();
+        public OperationColletion UndoStrokeCollection
         {
-            // Creates the page's list on first access, so a read here also registers the page.
-            if (undoList.Count == 0 || !undoList.ContainsKey(pageIndex))
-            {
-                undoList.Add(pageIndex, new List<OperationColletion>());
-            }
             // An empty history returns a fresh empty OperationColletion rather than null.
-            if (undoList[pageIndex].Count == 0) { return new OperationColletion(); } else { return undoList[pageIndex].Last(); }
+            get { if (history.Count == 0) { return new OperationColletion(); } else { return history.Last(); } }
         }
         private Dictionary<int, List<OperationColletion>> redoList = new Dictionary<int, List<OperationColletion>>();
-        public OperationColletion GetRedoLast(int pageIndex)
+        public OperationColletion GetRedoLast
         {
-            if (redoList.Count == 0 || !redoList.ContainsKey(pageIndex))
-            {
-                redoList.Add(pageIndex, new List<OperationColletion>());
-            }
-            if (redoList[pageIndex].Count == 0) { return new OperationColletion(); } else { return redoList[pageIndex].Last(); }
+            get { if (redoHistory.Count == 0) { return new OperationColletion(); } else { return redoHistory.Last(); } }
         }
         public void Move(PathGrid pathGrid, List<ExcelGrid> excel_grids, double offsetX, double offsetY)
         {
+            // Texture prints and stock figures move with the page.
+            GardeFenInkCanvas.TransformBoardItems(pathGrid, new System.Windows.Media.Matrix(1, 0, 0, 1, offsetX, offsetY));
             // The reconciliation runs on the grid's dispatcher thread; the moves below run on the
             // calling thread.
             pathGrid.Dispatcher.Invoke(() =>
@@ -193,6 +192,7 @@ namespace ZalvaLor
         }
         public void ZoomOutZoomIn(PathGrid pathGrid, List<ExcelGrid> excel_grids, double scale, Point center)
         {
+            GardeFenInkCanvas.TransformBoardItems(pathGrid, new System.Windows.Media.Matrix(scale, 0, 0, scale, center.X - scale * center.X, center.Y - scale * center.Y));
             foreach (Stroke stroke_ in pathGrid.strokes)
             {
                 if (stroke_ is MyStroke)
@@ -390,6 +390,90 @@ namespace ZalvaLor
         {
             if (undoList.Count == 0 || !undoList.ContainsKey(pageIndex)) undoList.Add(pageIndex, new List<OperationColletion>());
             undoList[pageIndex].Add(oc);
+            history.Add(oc);
+        }
+
+        public void AddUndoPage(PathGrid pathGrid, string type, int gridNum)
+        {
+            history.Add(new OperationColletion { pathGrid = pathGrid, type = type, gridNum = gridNum });
+        }
+
+        public OperationColletion getLastPage(PathGrid pathGrid)
+        {
+            for (int i = history.Count - 1; i >= 0; i--)
+            {
+                OperationColletion oc = history[i];
+                if (oc.pathGrid == pathGrid && oc.type != "ADD" && oc.type != "DELETE")
+                {
+                    return oc;
+                }
+            }
+            return null;
+        }
+
+        public bool CanUndo()
+        {
+            return history.Count > 0;
+        }
+
+        public bool CanRedo()
+        {
+            return redoHistory.Count > 0;
+        }
+
+        public void CleanRedo()
+        {
+            redoHistory.Clear();
+            redoList.Clear();
+        }
+
+        public void CleanUndo()
+        {
+            history.Clear();
+            undoList.Clear();
+        }
+
+        /// <summary>
+        /// Moves the newest record of the board onto the redo stack, and a content record also
+        /// from its page's undo list to the page's redo list.
+        /// </summary>
+        public bool Undo()
+        {
+            if (history.Count == 0)
+            {
+                return false;
+            }
+            OperationColletion oc = history.Last();
+            history.RemoveAt(history.Count - 1);
+            redoHistory.Add(oc);
+            MoveLast(undoList, redoList, oc);
+            return true;
+        }
+
+        public bool Redo()
+        {
+            if (redoHistory.Count == 0)
+            {
+                return false;
+            }
+            OperationColletion oc = redoHistory.Last();
+            redoHistory.RemoveAt(redoHistory.Count - 1);
+            history.Add(oc);
+            MoveLast(redoList, undoList, oc);
+            return true;
+        }
+
+        private static void MoveLast(Dictionary<int, List<OperationColletion>> from, Dictionary<int, List<OperationColletion>> to, OperationColletion oc)
+        {
+            if (oc.pathGrid == null || !from.ContainsKey(oc.pathGrid.pageIndex) || !from[oc.pathGrid.pageIndex].Remove(oc))
+            {
+                return;
+            }
+            if (!to.ContainsKey(oc.pathGrid.pageIndex))
+            {
+                to.Add(oc.pathGrid.pageIndex, new List<OperationColletion>());
+            }
+            to[oc.pathGrid.pageIndex].Add(oc);
         }
 
         public void AddUndo(StrokeCollection strokeCollection, List<ImgClass> imgList, List<ExcelGrid> excel_grids, PathGrid pathGrid)
@@ -405,8 +489,11 @@ namespace ZalvaLor
             foreach (var eg in excel_grids) egl.Add(eg);
             oc.excel_grids = egl;
             List<ImgClass> il = new List<ImgClass>();
-            foreach (var e in imgList) il.Add(e);
+            // Each picture is recorded with its transform of now, which drawing the record puts back.
+            foreach (var e in imgList) il.Add(new ImgClass(e.Center, e.Img, e.Bi) { imgMatrix = e.Img.RenderTransform.Value });
             oc.imageList = il;
+            oc.wenLiList = new List<List<WenLiImage>>(pathGrid.wenLiList);
+            oc.figureList = new List<RecFigureLib.ControlFigure>(pathGrid.figureList);
             foreach (Stroke s in newStrokeCollection) oc.strokeCollection.Add(s);
             // Files the record under the grid's own page index, not a caller-given one.
             AddUndoCollection(pathGrid.pageIndex, oc);
@@ -423,6 +510,7 @@ namespace ZalvaLor
                 return;
             }
             if (redoList[pageIndex].Count != 0) redoList[pageIndex].Clear();
+            redoHistory.RemoveAll(oc => oc.pathGrid != null && oc.pathGrid.pageIndex == pageIndex && oc.type != "ADD" && oc.type != "DELETE");
         }
         public void CleanUndo(int pageIndex)
         {

@@ -22,15 +22,15 @@ namespace ZalvaLor
         private static OperationColletion redoUndoLast = new OperationColletion();
 
         /// <summary>
-        /// pageIndex is ignored; this always returns the shared redoUndoLast.
+        /// Always returns the shared redoUndoLast.
         /// </summary>
-        public OperationColletion UndoStrokeCollection(int pageIndex)
+        public OperationColletion UndoStrokeCollection
         {
-            return redoUndoLast;
+            get { return redoUndoLast; }
         }
-        public OperationColletion GetRedoLast(int pageIndex)
+        public OperationColletion GetRedoLast
         {
-            return redoUndoLast;
+            get { return redoUndoLast; }
         }
 
         /// <summary>
@@ -39,6 +39,8 @@ namespace ZalvaLor
         /// </summary>
         public void Move(PathGrid pathGrid, List<ExcelGrid> excel_grids, double offsetX, double offsetY)
         {
+            // Texture prints and stock figures move with the page.
+            GardeFenInkCanvas.TransformBoardItems(pathGrid, new System.Windows.Media.Matrix(1, 0, 0, 1, offsetX, offsetY));
             // Pruning runs on the grid's dispatcher because it edits strokes, paths and Children.
             pathGrid.Dispatcher.Invoke(() =>
             {
@@ -202,6 +204,7 @@ namespace ZalvaLor
         /// </summary>
         public void ZoomOutZoomIn(PathGrid pathGrid, List<ExcelGrid> excel_grids, double scale, System.Windows.Point center)
         {
+            GardeFenInkCanvas.TransformBoardItems(pathGrid, new System.Windows.Media.Matrix(scale, 0, 0, scale, center.X - scale * center.X, center.Y - scale * center.Y));
             foreach (Stroke stroke in pathGrid.strokes)
             {
                 if (stroke is MyStroke)
@@ -322,7 +325,7 @@ namespace ZalvaLor
                 {
                     // A failure ends the redraw of this table's remaining strokes only; other
                     // tables and the images are still scaled.
-                    GlobalConst.SYLATRA_REC_LOG("ZoomOutZoomIn error : " + exception.Message, GlobalConst.DebugLevelType.WARN);
+                    GlobalConst.SAGER_REC_LOG("ZoomOutZoomIn error : " + exception.Message, GlobalConst.DebugLevelType.WARN);
                 }
 
 
@@ -411,5 +414,40 @@ namespace ZalvaLor
         { return true; }
         public bool Redo(int pageIndex)
         { return true; }
+
+        public bool CanUndo()
+        {
+            return false;
+        }
+
+        public bool CanRedo()
+        {
+            return false;
+        }
+
+        public void CleanRedo()
+        {
+        }
+
+        public void CleanUndo()
+        {
+        }
+
+        public bool Undo()
+        { return false; }
+        public bool Redo()
+        { return false; }
+
+        /// <summary>
+        /// Records nothing.
+        /// </summary>
+        public void AddUndoPage(PathGrid pathGrid, string type, int gridNum)
+        {
+        }
+
+        public OperationColletion getLastPage(PathGrid pathGrid)
+        {
+            return null;
+        }
     }
 }

@@ -1,4 +1,3 @@
-using ZalvaLor.Handles;
 using ZalvaLor.Touch;
 using Microsoft.Expression.Interactivity.Input;
 using RecFigureLib;
@@ -96,7 +95,7 @@ namespace ZalvaLor
         /// Pans the grid by the anchor finger's displacement since its stored position and advances
         /// the anchor to the current position.
         /// </summary>
-        public static void MoveProcess(Dictionary<int, HiTouchPoint> lastZoomMoveDevDict, Dictionary<int, HiTouchPoint> currZoomMoveDevDict, ref KeyValuePair<int, HiTouchPoint> moveRefPoint, PathGrid pathgrid) 
+        public static Vector MoveProcess(Dictionary<int, HiTouchPoint> lastZoomMoveDevDict, Dictionary<int, HiTouchPoint> currZoomMoveDevDict, ref KeyValuePair<int, HiTouchPoint> moveRefPoint, PathGrid pathgrid) 
         {
             double offsetX=0,offsetY=0;
             if (currZoomMoveDevDict.ContainsKey(moveRefPoint.Key))
@@ -123,6 +122,7 @@ namespace ZalvaLor
             }
             // Called even when no finger matched, in which case the offsets are zero.
             OperationClass.toolDef.Move(pathgrid, pathgrid.excel_grids, offsetX, offsetY);
+            return new Vector(offsetX, offsetY);
         }
 
         /// <summary>

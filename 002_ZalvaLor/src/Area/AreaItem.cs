@@ -12,7 +12,8 @@ namespace ZalvaLor.Area
         public enum AreaOperate
         {
             Remove,
-            Move
+            Move,
+            DownToScreen
         }
         public AreaOperate Operate;
 

@@ -3,15 +3,10 @@ using System.Windows.Ink;
 using System.Windows;
 using System.Windows.Controls;
 using RecFigureLib;
-using ZalvaLor.WPF.Model;
-using ZalvaLor.WPF.MVVM;
-using ZalvaLor.Parse;
 using System.Windows.Media.Effects;
 using log4net;
-using ZalvaLor.Conf;
 using System.Windows.Interop;
 using ZalvaLor.Util;
-using ZalvaLor.Util.TYetD;
 
 namespace ZalvaLor.Util
 {

@@ -2,10 +2,7 @@ using System;
 
 using System.Windows.Ink;
 using RecFigureLib;
-using ZalvaLor.WPF.MVVM;
-using ZalvaLor.Conf;
 using log4net;
-using ZalvaLor.WPF.Model;
 
 using ZalvaLor.Util;
 
