@@ -1,5 +1,5 @@
 using ZalvaLor;
-using ZalvaLor.PathGrid;
+using static ZalvaLor.PathGrid;
 using ZalvaLor.Util;
 using System;
 

@@ -1,6 +1,4 @@
-using ZaldaLor.Interface.Draw;
 using ZalvaLor;
-using ZaldaLor.Message.Handle;
 using GardeFenRemote;
 using System;
 
@@ -17,7 +15,7 @@ namespace ZaldaLor.Draw
         /// <param name="level"></param>
 		public void SetRemoteMessageLogLevel(int level)
 		{
-			MessageHandle.RemoteMessageLogLevel = level;
+			GardeFenParser.RemoteParserFactory.RemoteMessageLogLevel = level;
 		}
 
 		/// <summary>
@@ -31,9 +29,9 @@ namespace ZaldaLor.Draw
 		public void Start(string courseId)
 		{
 			// The client is started with the message callback before MessageHandle.Start.
-			HiRemoteFactory.Client.Start( courseId, MessageHandle.OnMessage);
+			HiRemoteFactory.Client.Start( courseId, HiRemoteFactory.MessageHandle.OnMessage);
             //中心服务器启动
-			MessageHandle.Start();
+			HiRemoteFactory.MessageHandle.Start();
 		}
 
 		public void Stop()
@@ -49,12 +47,12 @@ namespace ZaldaLor.Draw
 		{
 			// The same remote check as in ClassProxy, so the adapter stays guarded when called on
 			// its own.
-			if (PointItem.InputDevice.remote == point.Device)
+			if (PointItem.InputDevice.Remote == point.Device)
 			{
 				return;
 			}
             //将点信息发送到中心服务器
-			MessageHandle.SendMessage(point);
+			HiRemoteFactory.MessageHandle.SendMessage(point);
 		}
 
         /// <summary>
@@ -64,7 +62,7 @@ namespace ZaldaLor.Draw
 		public void SetReceiveHandle(Action<PointItem> handle)
 		{
             //点接收器
-			MessageHandle.SetReceiveHandle(handle);
+			HiRemoteFactory.MessageHandle.SetReceiveHandle(handle);
 		}
 
 	}

@@ -4,8 +4,10 @@ using ZaldaLor.Local.Impl;
 using System;
 using ZalvaLor;
 using ZalvaLor.Util;
-using ZalvaLor.PathGrid;
+using static ZalvaLor.PathGrid;
 using ZaldaLor.Local;
+using GardeFenParser.StringEx;
+using GardeFenParser.Handler;
 
 namespace ZaldaLor.Impl
 {
@@ -139,7 +141,7 @@ namespace ZaldaLor.Impl
             {
                 // Marking the item as remote stops SendToRemote from sending it back out when the
                 // canvas echoes it.
-                item.Device = PointItem.InputDevice.remote;
+                item.Device = PointItem.InputDevice.Remote;
                 //接收端点处理之前操作
                 RemoteHandler.BeforeHandleRemoteMessage(item);
                 //背景图片处理
@@ -161,7 +163,7 @@ namespace ZaldaLor.Impl
         /// <returns></returns>
         private bool SetBackGround(PointItem item)
         {
-            if (PointItem.CommandAction.setbackground != item.CmdAction)
+            if (PointItem.CommandAction.ChangeBackGround != item.CmdAction)
             {
                 return false;
             }
@@ -187,7 +189,7 @@ namespace ZaldaLor.Impl
         {
             // Remote items are never sent back out, which prevents an endless echo between
             // participants.
-            if (PointItem.InputDevice.remote == item.Device)
+            if (PointItem.InputDevice.Remote == item.Device)
             {
                 return;
             }

@@ -278,7 +278,7 @@ namespace GardeFenParser.Protobuf
         {
             switch (item.CmdAction)
             {
-                case PointItem.CommandAction.BackGround:
+                case PointItem.CommandAction.ChangeBackGround:
                     return PointCmdType.BackGround;
                 case PointItem.CommandAction.Figure:
                     return PointCmdType.Figure;

@@ -32,7 +32,7 @@ namespace GardeFenParser.StringEx
 
             CreateFigureMessage(msg, figure);
 
-            if (FigureItem.FigureOperate.MoveOut == figure.Operate)
+            if (FigureItem.FigureOperate.Move == figure.Operate)
             {
                 CreateFigureMove(wraper, msg, figure);
             }
@@ -104,7 +104,7 @@ namespace GardeFenParser.StringEx
 
             // Only MoveOut carries a matrix. The matrix starts at offset 58 and spans 48
             // characters.
-            if (FigureItem.FigureOperate.MoveOut != figure.Operate) { return true; }
+            if (FigureItem.FigureOperate.Move != figure.Operate) { return true; }
 
             ret = AddMatrix(wraper, str, figure, begin);
             if (!ret) { return false; }

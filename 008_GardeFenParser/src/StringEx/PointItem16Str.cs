@@ -20,15 +20,13 @@ namespace GardeFenParser.StringEx
             {
                 return StringsOf16Bin[val];
             }
-            // The hex text is computed before the clamp below, so the clamp changes only the cache
-            // key and not the returned text.
-            int intVar = (int)(val * 10);
-            if (val > 255)
+            // Clamped before the hex text is computed: 25.5 ("FF") is the largest value the fixed
+            // two-character field holds.
+            if (val > 25.5)
             {
-                val = 255;
+                val = 25.5;
             }
-            // X2 sets a minimum width, not a maximum, so a value of 25.6 or more gives three or
-            // more characters and breaks the fixed two-character field.
+            int intVar = (int)(val * 10);
             string bin16 = intVar.ToString("X2");
             lock (mutex)
             {

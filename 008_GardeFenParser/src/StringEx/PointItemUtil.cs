@@ -8,7 +8,7 @@ using ZalvaLor.Touch;
 using GardeFenParser.Handler;
 using ZalvaLor.Util;
 using Newtonsoft.Json;
-using ZalvaLor.PathGrid;
+using static ZalvaLor.PathGrid;
 namespace GardeFenParser.StringEx
 {
     ///<summary>
@@ -29,7 +29,7 @@ namespace GardeFenParser.StringEx
         /// character, so the body starts at 27.
         /// </summary>
         private static readonly int SPECIAL_START = 27;
-        private static string mac;
+        private static string mac = "";
         public static string MAC
         {
             get
@@ -148,7 +148,7 @@ namespace GardeFenParser.StringEx
             // The colour is sent as one character whose code is the colour index.
             item.color = PointItemColor.GetColor((int)colorChar);
             bool successFullyParseMessage = false;
-            if (PointItem.CommandAction.BackGround == item.CmdAction)
+            if (PointItem.CommandAction.ChangeBackGround == item.CmdAction)
             {
                 successFullyParseMessage = CreateBackGroundItem(str, item);
             }
@@ -185,7 +185,7 @@ namespace GardeFenParser.StringEx
                 return null;
             }
             // Base items received from the network are converted to EraseEx before use.
-            if (PointItem.CommandAction.Base == item.CmdAction)
+            if (PointItem.CommandAction.Erase == item.CmdAction)
             {
                 OnTranslateEraseToEraseEx(item);
             }
@@ -198,7 +198,7 @@ namespace GardeFenParser.StringEx
         /// </summary>
         private static bool OnTranslateEraseExToEraseEx(PointItem item)
         {
-            item.CmdAction = PointItem.CommandAction.Base;
+            item.CmdAction = PointItem.CommandAction.Erase;
             if (null == item.EraseInfo)
             {
                 return true;
@@ -225,10 +225,10 @@ namespace GardeFenParser.StringEx
         {
             if (0 == item.DeviceId)
             {
-                if (item.CmdAction != PointItem.CommandAction.Draw &&
+                if (item.CmdAction != PointItem.CommandAction.Move &&
                         item.CmdAction != PointItem.CommandAction.Down &&
                         item.CmdAction != PointItem.CommandAction.Up &&
-                        item.CmdAction != PointItem.CommandAction.Base &&
+                        item.CmdAction != PointItem.CommandAction.Erase &&
                         item.CmdAction != PointItem.CommandAction.EraseEx)
                 {
                     return "";
@@ -251,7 +251,7 @@ namespace GardeFenParser.StringEx
             }
             //一个临时方案,在普通画笔的时候会监听触摸事件,导致整个面板会有粗笔迹,感观性不是很好,所以就舍弃了触摸笔迹
             if (item.SettingMode == GardeFenInkCanvas.CurrentSettingMode.Normal &&
-                    PointItem.CommandAction.Draw == item.CmdAction)
+                    PointItem.CommandAction.Move == item.CmdAction)
             {
                 return "";
             }
@@ -265,7 +265,7 @@ namespace GardeFenParser.StringEx
             int colorInt = PointItemColor.GetColorIndex(item.color);
             char colorChar = (char)colorInt;
             msg.Append(colorChar);
-            if (PointItem.CommandAction.BackGround == item.CmdAction)
+            if (PointItem.CommandAction.ChangeBackGround == item.CmdAction)
             {
                 CreateBackGroundMessage(msg, item);
             }

@@ -90,7 +90,11 @@ namespace GardeFenRemote.MQTT
         {
             try
             {
-                // Each call creates a new client; an earlier one is not disconnected.
+                // Each call creates a new client; the earlier one no longer hands on its messages.
+                if (null != this.client)
+                {
+                    this.client.MqttMsgPublishReceived -= OnMqttMsgPublishReceived;
+                }
                 this.client = new HsMqttClient(this.ip, this.port);
                 this.client.MqttMsgPublishReceived += OnMqttMsgPublishReceived;
                 this.client.SubscribeTopic("topic_" + this.courseId);

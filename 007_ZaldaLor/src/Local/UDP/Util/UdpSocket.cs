@@ -66,7 +66,11 @@ namespace ZaldaLor.Local.UDP.Util
                 uint IOC_IN = 0x80000000;
                 uint IOC_VENDOR = 0x18000000;
                 uint SIO_UDP_CONNRESET = IOC_IN | IOC_VENDOR | 12;
-                this.udpClient.Client.IOControl((int)SIO_UDP_CONNRESET, new byte[] { Convert.ToByte(false) }, null);
+                // The control code exists only on Windows; elsewhere the call throws, so it is made there only.
+                if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                {
+                    this.udpClient.Client.IOControl((int)SIO_UDP_CONNRESET, new byte[] { Convert.ToByte(false) }, null);
+                }
                 // Sent before the listener thread starts; a send failure is only logged, so
                 // startup still succeeds.
                 send("hello");

@@ -141,7 +141,7 @@ namespace ZaldaLor.Message.Handle
             if (null != handle)
             {
                 // 设置来自协同端
-                item.Device = PointItem.InputDevice.cooperationAndroid;
+                item.Device = PointItem.InputDevice.Remote;
                 this.handle(item);
             }
         }
@@ -158,8 +158,8 @@ namespace ZaldaLor.Message.Handle
 
         public void Start()
         {
-            this.pointTask.Start(this.OnPointThread);
-            this.task.Start(this.OnMessageThread);
+            this.pointTask.Start(this.OnPointThread, null);
+            this.task.Start(this.OnMessageThread, null);
         }
         public void Stop()
         {

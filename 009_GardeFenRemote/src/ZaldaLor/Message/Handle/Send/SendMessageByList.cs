@@ -92,8 +92,8 @@ namespace ZaldaLor.Message.Handle.Send
 
         public void Start()
         {
-            task.Start(OnMessageThread);
-            pointTask.Start(OnPointThread);
+            task.Start(OnMessageThread, null);
+            pointTask.Start(OnPointThread, null);
         }
 
         public void Stop()
