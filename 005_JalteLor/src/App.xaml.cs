@@ -39,6 +39,14 @@ namespace JalteLor
         }
 
         /// <summary>
+        /// Called by SingleInstanceApplicationWrapper when a second copy is started.
+        /// </summary>
+        public void showWindow()
+        {
+            Common.GlobalConst.DevDebug(@"more than 1 instance started,exit process");
+        }
+
+        /// <summary>
         /// Configures log4net from the application config file before checking for a running
         /// instance.
         /// </summary>

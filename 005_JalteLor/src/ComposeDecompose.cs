@@ -222,9 +222,9 @@ namespace JalteLor
                     FI[i] = FileIndex.ConvertToFileIndex(bFI);
                 }
 
-                if (sDestDir[sDestDir.Length - 1] != '\\')
+                if (sDestDir[sDestDir.Length - 1] != Path.DirectorySeparatorChar)
                 {
-                    sDestDir = sDestDir + "\\";
+                    sDestDir = sDestDir + Path.DirectorySeparatorChar;
                 }
 
                 for (int i = 0; i < FI.Length; i++)

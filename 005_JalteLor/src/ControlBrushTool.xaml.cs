@@ -144,13 +144,13 @@ namespace JalteLor
             Grid_Grain.Background = new SolidColorBrush(Colors.Transparent);
             Grid_Emphasis.Background = new SolidColorBrush(Colors.Transparent);
             //画笔模式切换
-            MainWindow.GetInstance().mainInkCanvas.SoftWriteModeFlag = true;
+            ZalvaLor.GardeFenInkCanvas.SoftWriteModeFlag = true;
             ZalvaLor.GardeFenInkCanvas.EraserAndWriteMode = true;
             MainWindow.GetInstance().mainInkCanvas.inkDrawingColor = Soft_Control.currentSelectColor;
             MainWindow.GetInstance().mainInkCanvas.inkDrawingThickness = Soft_Control.sliSize.Value;
             // WidthRatio is the slider value over 40, so a slider of 20 gives 0.5 and a slider of
             // 40 gives 1.
-            MainWindow.GetInstance().mainInkCanvas.WidthRatio = Soft_Control.sliSize.Value / 40;
+            ZalvaLor.GardeFenInkCanvas.WidthRatio = Soft_Control.sliSize.Value / 40;
             // This is called while strokeType still holds the previous pen, because strokeType is
             // only switched on the next line.
             MainWindow.GetInstance().mainInkCanvas.ManualUpWhileChangeMode();
@@ -186,13 +186,13 @@ namespace JalteLor
             Grid_Grain.Background = new SolidColorBrush(Colors.Transparent);
             Grid_Emphasis.Background = new SolidColorBrush(Colors.Transparent);
             //画笔模式切换
-            MainWindow.GetInstance().mainInkCanvas.SoftWriteModeFlag = false;
+            ZalvaLor.GardeFenInkCanvas.SoftWriteModeFlag = false;
             ZalvaLor.GardeFenInkCanvas.EraserAndWriteMode = true;  
             MainWindow.GetInstance().mainInkCanvas.inkDrawingColor = Strong_Control.currentSelectColor;
             // HardWidth stores slider + 4, and the drawing thickness is that width scaled by
             // DefaultWidthRatio and halved. A slider of 6 with a ratio of 1 gives a HardWidth of
             // 10 and a thickness of 5.
-            MainWindow.GetInstance().mainInkCanvas.inkDrawingThickness = (Strong_Control.sliSize.Value + 4) * MainWindow.GetInstance().mainInkCanvas.DefaultWidthRatio / 2;
+            MainWindow.GetInstance().mainInkCanvas.inkDrawingThickness = (Strong_Control.sliSize.Value + 4) * ZalvaLor.GardeFenInkCanvas.DefaultWidthRatio / 2;
             MainWindow.GetInstance().mainInkCanvas.HardColor = Strong_Control.currentSelectColor;
             MainWindow.GetInstance().mainInkCanvas.HardWidth = Strong_Control.sliSize.Value + 4;
             MainWindow.GetInstance().mainInkCanvas.ManualUpWhileChangeMode();
@@ -227,7 +227,7 @@ namespace JalteLor
             Grid_Grain.Background = new SolidColorBrush(Colors.Transparent);
             Grid_Emphasis.Background = new SolidColorBrush(Colors.Transparent);
             //画笔模式切换
-            MainWindow.GetInstance().mainInkCanvas.SoftWriteModeFlag = false;
+            ZalvaLor.GardeFenInkCanvas.SoftWriteModeFlag = false;
             ZalvaLor.GardeFenInkCanvas.EraserAndWriteMode = true;
             // The same "#80" + RRGGBB rewrite as in SelectedColorChanged draws the highlighter at
             // half alpha, while HighlighterColor below stays opaque.
@@ -235,7 +235,7 @@ namespace JalteLor
             // The highlighter draws 4 wider than the slider value, but its WidthRatio is still the
             // raw slider value over 40.
             MainWindow.GetInstance().mainInkCanvas.inkDrawingThickness = Light_Control.sliSize.Value + 4;
-            MainWindow.GetInstance().mainInkCanvas.WidthRatio = Light_Control.sliSize.Value / 40;
+            ZalvaLor.GardeFenInkCanvas.WidthRatio = Light_Control.sliSize.Value / 40;
             MainWindow.GetInstance().mainInkCanvas.HighlighterColor = Light_Control.currentSelectColor;
             MainWindow.GetInstance().mainInkCanvas.HighlighterWidth = Light_Control.sliSize.Value + 4;           
             MainWindow.GetInstance().mainInkCanvas.ManualUpWhileChangeMode();
@@ -270,7 +270,7 @@ namespace JalteLor
             Grid_Grain.Background = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#30ffffff"));
             Grid_Emphasis.Background = new SolidColorBrush(Colors.Transparent);
             //画笔模式切换
-            MainWindow.GetInstance().mainInkCanvas.SoftWriteModeFlag = false;
+            ZalvaLor.GardeFenInkCanvas.SoftWriteModeFlag = false;
             ZalvaLor.GardeFenInkCanvas.EraserAndWriteMode = true; 
             MainWindow.GetInstance().mainInkCanvas.ManualUpWhileChangeMode();
             // The textured pen sets no colour and always uses a fixed thickness of 20, set after
@@ -307,14 +307,14 @@ namespace JalteLor
             Grid_Grain.Background = new SolidColorBrush(Colors.Transparent);
             Grid_Emphasis.Background = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#30ffffff")); ;
             //画笔模式切换
-            MainWindow.GetInstance().mainInkCanvas.SoftWriteModeFlag = false;
+            ZalvaLor.GardeFenInkCanvas.SoftWriteModeFlag = false;
             // EraserAndWriteMode is static on GardeFenInkCanvas. Only the emphasis pen turns it
             // off, and every other pen turns it back on.
             ZalvaLor.GardeFenInkCanvas.EraserAndWriteMode = false;
             MainWindow.GetInstance().mainInkCanvas.inkDrawingColor = Emhasis_Control.currentSelectColor;
             // Emphasis thickness uses the same rule as the hard pen: (slider + 4) *
             // DefaultWidthRatio / 2.
-            MainWindow.GetInstance().mainInkCanvas.inkDrawingThickness = (Emhasis_Control.sliSize.Value+4) * MainWindow.GetInstance().mainInkCanvas.DefaultWidthRatio/2;
+            MainWindow.GetInstance().mainInkCanvas.inkDrawingThickness = (Emhasis_Control.sliSize.Value+4) * ZalvaLor.GardeFenInkCanvas.DefaultWidthRatio/2;
             MainWindow.GetInstance().mainInkCanvas.ManualUpWhileChangeMode();
             MainWindow.GetInstance().mainInkCanvas.strokeType = ZalvaLor.CustomStrokes.StrokeType.EmphasisHard;
             MainWindow.GetInstance().ChangePen();

@@ -33,18 +33,18 @@ namespace JalteLor
                 // The slider maximum is 40, so the ratio lies in (0, 1]. For example, 6 gives 0.15
                 // and the minimum of 1 gives 0.025.
                 double aa = e.NewValue / 40.0;
-                MainWindow.GetInstance().mainInkCanvas.WidthRatio = aa;
+                ZalvaLor.GardeFenInkCanvas.WidthRatio = aa;
                 if (MainWindow.GetInstance().mainInkCanvas.strokeType == ZalvaLor.CustomStrokes.StrokeType.DiffusionStroke)
                 {
                     // Diffusion thickness scales with DefaultWidthRatio, so a value of 6 gives 3 ×
                     // DefaultWidthRatio.
-                    MainWindow.GetInstance().mainInkCanvas.inkDrawingThickness = e.NewValue * MainWindow.GetInstance().mainInkCanvas.DefaultWidthRatio/2.0f;
+                    MainWindow.GetInstance().mainInkCanvas.inkDrawingThickness = e.NewValue * ZalvaLor.GardeFenInkCanvas.DefaultWidthRatio/2.0f;
                     MainWindow.GetInstance().mainInkCanvas.HardColor = currentSelectColor;
                     MainWindow.GetInstance().mainInkCanvas.HardWidth = e.NewValue+4;
                 }
                 else if (MainWindow.GetInstance().mainInkCanvas.strokeType == ZalvaLor.CustomStrokes.StrokeType.CalligraphyBrush)
                 {
-                    MainWindow.GetInstance().mainInkCanvas.inkDrawingThickness = e.NewValue * MainWindow.GetInstance().mainInkCanvas.DefaultWidthRatio / 2.0f;
+                    MainWindow.GetInstance().mainInkCanvas.inkDrawingThickness = e.NewValue * ZalvaLor.GardeFenInkCanvas.DefaultWidthRatio / 2.0f;
                 }
                 else if (MainWindow.GetInstance().mainInkCanvas.strokeType == ZalvaLor.CustomStrokes.StrokeType.HyalineBrush)
                 {

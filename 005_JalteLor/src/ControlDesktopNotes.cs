@@ -97,24 +97,24 @@ namespace JalteLor
             switch (ZalvaLor.Utils.DeviceUtils.GetScreenType())
             {
                 case ZalvaLor.Utils.DeviceUtils.ScreenType.Infrared_65:
-                    mainInkCanvas.DefaultWidthRatio = 0.4;
-                    mainInkCanvas.DefaultEraseWidthRatio = 0.8;
-                    mainInkCanvas.DefaultEraseImgWidthRatio = 0.6;
+                    ZalvaLor.GardeFenInkCanvas.DefaultWidthRatio = 0.4;
+                    ZalvaLor.GardeFenInkCanvas.DefaultEraseWidthRatio = 0.8;
+                    ZalvaLor.GardeFenInkCanvas.DefaultEraseImgWidthRatio = 0.6;
                     break;
                 case ZalvaLor.Utils.DeviceUtils.ScreenType.Infrared_75:
-                    mainInkCanvas.DefaultWidthRatio = 0.4;
-                    mainInkCanvas.DefaultEraseWidthRatio = 0.8;
-                    mainInkCanvas.DefaultEraseImgWidthRatio = 0.6;
+                    ZalvaLor.GardeFenInkCanvas.DefaultWidthRatio = 0.4;
+                    ZalvaLor.GardeFenInkCanvas.DefaultEraseWidthRatio = 0.8;
+                    ZalvaLor.GardeFenInkCanvas.DefaultEraseImgWidthRatio = 0.6;
                     break;
                 case ZalvaLor.Utils.DeviceUtils.ScreenType.Infrared_98:
-                    mainInkCanvas.DefaultWidthRatio = 1.2;
-                    mainInkCanvas.DefaultEraseWidthRatio = 1.6;
-                    mainInkCanvas.DefaultEraseImgWidthRatio = 1.2;
+                    ZalvaLor.GardeFenInkCanvas.DefaultWidthRatio = 1.2;
+                    ZalvaLor.GardeFenInkCanvas.DefaultEraseWidthRatio = 1.6;
+                    ZalvaLor.GardeFenInkCanvas.DefaultEraseImgWidthRatio = 1.2;
                     break;
                 case ZalvaLor.Utils.DeviceUtils.ScreenType.Capacitance_86:
-                    mainInkCanvas.DefaultWidthRatio = 0.8;
-                    mainInkCanvas.DefaultEraseWidthRatio = 1.6;
-                    mainInkCanvas.DefaultEraseImgWidthRatio = 1.2;
+                    ZalvaLor.GardeFenInkCanvas.DefaultWidthRatio = 0.8;
+                    ZalvaLor.GardeFenInkCanvas.DefaultEraseWidthRatio = 1.6;
+                    ZalvaLor.GardeFenInkCanvas.DefaultEraseImgWidthRatio = 1.2;
                     break;
             }
         }
@@ -181,7 +181,7 @@ namespace JalteLor
 
             mainInkCanvas.currPathGrid = this.PathGrid_Canvas;
             mainInkCanvas.EventSubscription();
-            mainInkCanvas.SingleWriteModeFlag = true;
+            ZalvaLor.GardeFenInkCanvas.SingleWriteModeFlag = true;
             mainInkCanvas.enableUndo += currentInkCanvas_enableUndo;
             mainInkCanvas.HardColor = Colors.Red;
             mainInkCanvas.HardWidth = 10;
@@ -202,33 +202,33 @@ namespace JalteLor
         {
             if (mainInkCanvas.strokeType == StrokeType.CustomPolyLine)
             {
-                if (mainInkCanvas.SingleWriteModeFlag)
+                if (ZalvaLor.GardeFenInkCanvas.SingleWriteModeFlag)
                 {
-                    ChangeMode(ZalvaLor.CustomEnum.CurrentSettingMode.SINGLEWRITE);
+                    ChangeMode(ZalvaLor.GardeFenInkCanvas.CurrentSettingMode.SINGLEWRITE);
                 }
                 else
                 {
-                    ChangeMode(ZalvaLor.CustomEnum.CurrentSettingMode.PAINT);
+                    ChangeMode(ZalvaLor.GardeFenInkCanvas.CurrentSettingMode.PAINT);
                 }
             }
             else if (mainInkCanvas.strokeType == StrokeType.CustomImg)
             {
-                if (mainInkCanvas.SingleWriteModeFlag)
+                if (ZalvaLor.GardeFenInkCanvas.SingleWriteModeFlag)
                 {
-                    ChangeMode(ZalvaLor.CustomEnum.CurrentSettingMode.SINGLETOUCH);
+                    ChangeMode(ZalvaLor.GardeFenInkCanvas.CurrentSettingMode.SINGLETOUCH);
                 }
                 else
                 {
-                    ChangeMode(ZalvaLor.CustomEnum.CurrentSettingMode.PAINT);
+                    ChangeMode(ZalvaLor.GardeFenInkCanvas.CurrentSettingMode.PAINT);
                 }
             }
             else
             {
-                ChangeMode(ZalvaLor.CustomEnum.CurrentSettingMode.PAINT);
+                ChangeMode(ZalvaLor.GardeFenInkCanvas.CurrentSettingMode.PAINT);
             }
         }
 
-        public void ChangeMode(ZalvaLor.CustomEnum.CurrentSettingMode settingMode)
+        public void ChangeMode(ZalvaLor.GardeFenInkCanvas.CurrentSettingMode settingMode)
         {
             mainInkCanvas.CurrSettingMode = settingMode;
             mainInkCanvas.graphicMode = false;
@@ -352,8 +352,8 @@ namespace JalteLor
             // selectEraserUp switches back to the pen.
             currentInkCanvas_selectDown();//开始计时
             tempCim = JalteLor.CustomEnum.CurrentInkMode.ERASER;
-            ChangeMode(ZalvaLor.CustomEnum.CurrentSettingMode.ERASER);
-            mainInkCanvas.CurrSettingMode = ZalvaLor.CustomEnum.CurrentSettingMode.ERASER;
+            ChangeMode(ZalvaLor.GardeFenInkCanvas.CurrentSettingMode.ERASER);
+            mainInkCanvas.CurrSettingMode = ZalvaLor.GardeFenInkCanvas.CurrentSettingMode.ERASER;
 
             e.Handled = true;
         }
@@ -540,7 +540,7 @@ namespace JalteLor
             // The canvas draws into this window's own PathGrid.
             mainInkCanvas.currPathGrid = this.PathGrid_Canvas;
             mainInkCanvas.EventSubscription();
-            mainInkCanvas.SingleWriteModeFlag = true;
+            ZalvaLor.GardeFenInkCanvas.SingleWriteModeFlag = true;
             mainInkCanvas.enableUndo += currentInkCanvas_enableUndo;
             mainInkCanvas.ManualUpWhileChangeMode();
             mainInkCanvas.HardColor = Colors.Red;
@@ -646,8 +646,8 @@ namespace JalteLor
             mode = tempCim;//原画笔
             currentInkCanvas_selectDown();//开始计时
             tempCim = JalteLor.CustomEnum.CurrentInkMode.ERASER;
-            ChangeMode(ZalvaLor.CustomEnum.CurrentSettingMode.ERASER);
-            mainInkCanvas.CurrSettingMode = ZalvaLor.CustomEnum.CurrentSettingMode.ERASER;
+            ChangeMode(ZalvaLor.GardeFenInkCanvas.CurrentSettingMode.ERASER);
+            mainInkCanvas.CurrSettingMode = ZalvaLor.GardeFenInkCanvas.CurrentSettingMode.ERASER;
             // The eraser reverts to the pen on its own, so the pen icon is shown as active rather
             // than the eraser.
             Grid_SoftPen.Source = new BitmapImage(new Uri("img/1080P/desktop-pen-active.png", UriKind.Relative)); ;

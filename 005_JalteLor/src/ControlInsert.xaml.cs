@@ -54,7 +54,7 @@ namespace JalteLor
             }
             // The board is put in select and move mode before the pictures are added.
             MainWindow.GetInstance().tempCim = CurrentInkMode.SELECT;
-            MainWindow.GetInstance().ChangeMode(ZalvaLor.CustomEnum.CurrentSettingMode.MOVE);
+            MainWindow.GetInstance().ChangeMode(ZalvaLor.GardeFenInkCanvas.CurrentSettingMode.MOVE);
             MainWindow.GetInstance().mainInkCanvas.AddImg(imgPath, bg_w, bg_h, im_w, im_h, null, null);
             MainWindow.GetInstance().WB_Bottom_Tool.selectImgBg.Visibility = Visibility.Visible;
             MainWindow.GetInstance().WB_Bottom_Tool.ChangeThickness();
@@ -285,7 +285,7 @@ namespace JalteLor
 
                     MainWindow.GetInstance().mainInkCanvas.AddImg(pngImagelist, bg_w, bg_h, im_w, im_h, null, null);
                     MainWindow.GetInstance().tempCim = CurrentInkMode.SELECT;
-                    MainWindow.GetInstance().ChangeMode(ZalvaLor.CustomEnum.CurrentSettingMode.MOVE);
+                    MainWindow.GetInstance().ChangeMode(ZalvaLor.GardeFenInkCanvas.CurrentSettingMode.MOVE);
                 }));
 
                 Thread.Sleep(20);

@@ -1,5 +1,5 @@
 using ZalvaLor;
-using JalteLor.Common;
+using Common;
 using Microsoft.Surface.Presentation.Controls;
 using System;
 
@@ -28,9 +28,9 @@ namespace JalteLor
             InitializeComponent();
         }
 
-        public ControlPreview AddView(PathGrid inkCanvas)
+        public ViewInkCanvas AddView(PathGrid inkCanvas)
         {
-            ControlPreview preview = new ControlPreview();
+            ViewInkCanvas preview = new ViewInkCanvas();
             preview.topAddBtn.Click += TopAddBtn_Click;
             preview.bottomAddBtn.Click += BottomAddBtn_Click;
             // The focus button carries its preview, while the preview and close button carry the
@@ -69,11 +69,11 @@ namespace JalteLor
         {
             // Hiding every preview's add buttons first leaves only the clicked preview showing
             // them.
-            foreach (ControlPreview item in leftCanvas.Children)
+            foreach (ViewInkCanvas item in leftCanvas.Children)
             {
                 item.HiddenAdd();
             }
-            ControlPreview preview = (sender as SurfaceButton).Tag as ControlPreview;
+            ViewInkCanvas preview = (sender as SurfaceButton).Tag as ViewInkCanvas;
             preview.ShowAdd();
 
             if (ChangeInkCanvas != null)

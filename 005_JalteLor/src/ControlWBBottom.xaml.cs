@@ -48,7 +48,8 @@ namespace JalteLor
 
         public ControlWBBottom()
         {
-
+            // The toolbar MainWindow.xaml hosts is the shared instance.
+            _instance = this;
             InitializeComponent();
             // MainWindow and its mainInkCanvas must exist before this control is built.
             MainWindow.GetInstance().mainInkCanvas.enableUndo += new ZalvaLor.GardeFenInkCanvas.EnableUndoEvent(currentInkCanvas_enableUndo);
@@ -704,7 +705,7 @@ namespace JalteLor
                 }
             }
             xDoc.Save(strPath);
-            MainWindow.GetInstance().mainInkCanvas.SingleWriteModeFlag = isSingleWrite;
+            ZalvaLor.GardeFenInkCanvas.SingleWriteModeFlag = isSingleWrite;
             MainWindow.GetInstance().ChangePen();
         }
 
@@ -852,7 +853,7 @@ namespace JalteLor
                         pg.figureList.Clear();
                         pg.Children.Clear();
                         pg.imgList = new List<ZalvaLor.ImgClass>();
-                        pg.excel_grids = new List<ZalvaLor.SmartExcelNS.SmartExcel>();
+                        pg.excel_grids = new List<ZalvaLor.ExcelGrid>();
                         pg.wenLiList = new List<List<ZalvaLor.WenLiImage>>();
                         pg.figureList = new List<RecFigureLib.ControlFigure>();
 
@@ -974,7 +975,7 @@ namespace JalteLor
 
 
                         pg.imgList = new List<ZalvaLor.ImgClass>();
-                        pg.excel_grids = new List<ZalvaLor.SmartExcelNS.SmartExcel>();
+                        pg.excel_grids = new List<ZalvaLor.ExcelGrid>();
                         pg.figureList = new List<RecFigureLib.ControlFigure>();
                         // Redo differs from undo in this branch. Here Redo() is called in both
                         // cases, after drawing, so one press always advances the history.
@@ -1167,13 +1168,13 @@ namespace JalteLor
                             MainWindow.GetInstance().SaveCurrInkAsPic(MainWindow.GetInstance().inkNames[MainWindow.GetInstance().currentGridNum - 1],null);
                         }
                         int i = 0;
-                        // Previews get inkNames entries in child order, so the i-th ControlPreview
+                        // Previews get inkNames entries in child order, so the i-th ViewInkCanvas
                         // shows the i-th page's picture. Non-preview children do not advance i.
                         foreach (object o1 in MainWindow.GetInstance().PreviewList_View.leftCanvas.Children)
                         {
-                            if (o1 is ControlPreview)
+                            if (o1 is ViewInkCanvas)
                             {
-                                ControlPreview cp = o1 as ControlPreview;
+                                ViewInkCanvas cp = o1 as ViewInkCanvas;
                                 cp.SetInkPic(MainWindow.GetInstance().inkNames[i++]);
                             }
                         }
@@ -1189,19 +1190,19 @@ namespace JalteLor
 
             // This runs whether the list was opened or closed. The add button is hidden on every
             // preview and shown only on the current page's. It requires that
-            // Children[currentGridNum − 1] is a ControlPreview.
+            // Children[currentGridNum − 1] is a ViewInkCanvas.
             foreach (object o in MainWindow.GetInstance().PreviewList_View.leftCanvas.Children)
             {
-                if (o is ControlPreview)
+                if (o is ViewInkCanvas)
                 {
-                    ControlPreview cp = o as ControlPreview;
+                    ViewInkCanvas cp = o as ViewInkCanvas;
                     cp.HiddenAdd();
                 }
             }
 
             int count = MainWindow.GetInstance().PreviewList_View.leftCanvas.Children.Count;
             int ss = MainWindow.GetInstance().currentGridNum;
-            ControlPreview controlPreview = (ControlPreview)MainWindow.GetInstance().PreviewList_View.leftCanvas.Children[MainWindow.GetInstance().currentGridNum - 1];
+            ViewInkCanvas controlPreview = (ViewInkCanvas)MainWindow.GetInstance().PreviewList_View.leftCanvas.Children[MainWindow.GetInstance().currentGridNum - 1];
             controlPreview.ShowAdd();
         }
 

@@ -1,4 +1,3 @@
-using Microsoft.Surface.Presentation.Input;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,11 +17,9 @@ using ZalvaLor;
 using ZalvaLor.Utils;
 using System.IO;
 using Common;
-using JalteLor.CommonCs;
 using System.Windows.Interop;
 using System.Net;
 using System.Net.Sockets;
-using ICSharpCode.SharpZipLib.GZip;
 using JalteLor.ToastXaml;
 using System.Net.NetworkInformation;
 using System.Configuration;
@@ -36,7 +33,7 @@ namespace JalteLor
     /// 
     public partial class MainWindow : Window, IMailShareCallback
     {
-        private static MainWindow _instance = null;
+        internal static MainWindow _instance = null;
 
         /// <summary>
         /// Counter used to name page thumbnails. It is static, only grows while the board is in
@@ -252,20 +249,20 @@ namespace JalteLor
             this.wbSaveType = appSection.Settings["WBSaveType"].Value;
 
             this.Lable_time.Visibility = !showclock ? Visibility.Hidden : Visibility.Visible;
-            mainInkCanvas.SingleWriteModeFlag = isSingleWriteMode;
-            mainInkCanvas.SoftWriteModeFlag = this.penPointEffectFlag;
+            ZalvaLor.GardeFenInkCanvas.SingleWriteModeFlag = isSingleWriteMode;
+            ZalvaLor.GardeFenInkCanvas.SoftWriteModeFlag = this.penPointEffectFlag;
             mainInkCanvas.graphicMode = this.graphicModeFlag;
             mainInkCanvas.gridMode = this.graphicModeFlag;
             // The graphic mode setting decides SingleWriteModeFlag, overriding the
             // isSingleWriteMode value assigned just above.
             if (this.graphicModeFlag)
             {
-                mainInkCanvas.SingleWriteModeFlag = true;
+                ZalvaLor.GardeFenInkCanvas.SingleWriteModeFlag = true;
                 WB_Bottom_Tool.SmartImg.Source = new BitmapImage(new Uri("img/1080P/icon_figure_open.png", UriKind.Relative));
             }
             else
             {
-                mainInkCanvas.SingleWriteModeFlag = false;
+                ZalvaLor.GardeFenInkCanvas.SingleWriteModeFlag = false;
                 WB_Bottom_Tool.SmartImg.Source = new BitmapImage(new Uri("img/1080P/icon_figure_close.png", UriKind.Relative));
             }
             //图形工具新加属性
@@ -290,27 +287,27 @@ namespace JalteLor
             {
                 case DeviceUtils.ScreenType.Infrared_65:
                     GlobalConst.SAGER_REC_LOG("==========================65红外屏：", GlobalConst.DebugLevelType.tlINFO);
-                    mainInkCanvas.DefaultWidthRatio = 0.4;
-                    mainInkCanvas.DefaultEraseWidthRatio = 0.8;
-                    mainInkCanvas.DefaultEraseImgWidthRatio = 0.6;
+                    ZalvaLor.GardeFenInkCanvas.DefaultWidthRatio = 0.4;
+                    ZalvaLor.GardeFenInkCanvas.DefaultEraseWidthRatio = 0.8;
+                    ZalvaLor.GardeFenInkCanvas.DefaultEraseImgWidthRatio = 0.6;
                     break;
                 case DeviceUtils.ScreenType.Infrared_75:
                     GlobalConst.SAGER_REC_LOG("==========================75红外屏：", GlobalConst.DebugLevelType.tlINFO);
-                    mainInkCanvas.DefaultWidthRatio = 0.4;
-                    mainInkCanvas.DefaultEraseWidthRatio = 0.8;
-                    mainInkCanvas.DefaultEraseImgWidthRatio = 0.6;
+                    ZalvaLor.GardeFenInkCanvas.DefaultWidthRatio = 0.4;
+                    ZalvaLor.GardeFenInkCanvas.DefaultEraseWidthRatio = 0.8;
+                    ZalvaLor.GardeFenInkCanvas.DefaultEraseImgWidthRatio = 0.6;
                     break;
                 case DeviceUtils.ScreenType.Infrared_98:
                     GlobalConst.SAGER_REC_LOG("==========================98红外屏：", GlobalConst.DebugLevelType.tlINFO);
-                    mainInkCanvas.DefaultWidthRatio = 1.2;
-                    mainInkCanvas.DefaultEraseWidthRatio = 1.6;
-                    mainInkCanvas.DefaultEraseImgWidthRatio = 1.2;
+                    ZalvaLor.GardeFenInkCanvas.DefaultWidthRatio = 1.2;
+                    ZalvaLor.GardeFenInkCanvas.DefaultEraseWidthRatio = 1.6;
+                    ZalvaLor.GardeFenInkCanvas.DefaultEraseImgWidthRatio = 1.2;
                     break;
                 case DeviceUtils.ScreenType.Capacitance_86:
                     GlobalConst.SAGER_REC_LOG("==========================86电容屏：", GlobalConst.DebugLevelType.tlINFO);
-                    mainInkCanvas.DefaultWidthRatio = 0.8;
-                    mainInkCanvas.DefaultEraseWidthRatio = 1.6;
-                    mainInkCanvas.DefaultEraseImgWidthRatio = 1.2;
+                    ZalvaLor.GardeFenInkCanvas.DefaultWidthRatio = 0.8;
+                    ZalvaLor.GardeFenInkCanvas.DefaultEraseWidthRatio = 1.6;
+                    ZalvaLor.GardeFenInkCanvas.DefaultEraseImgWidthRatio = 1.2;
                     break;
                 default:
                     break;
@@ -347,7 +344,7 @@ namespace JalteLor
             getCaptureImgTimer.Interval = TimeSpan.FromSeconds(3);
             getCaptureImgTimer.Start();
             //全屏
-            if(!mainInkCanvas.testTpFlag)
+            if(!ZalvaLor.GardeFenInkCanvas.testTpFlag)
             {
                 // The cursor is hidden unless testTpFlag is set.
                 this.Cursor = Cursors.None;
@@ -933,7 +930,7 @@ namespace JalteLor
         /// <summary>
         /// Every mode change turns graphic mode off and releases any selection.
         /// </summary>
-        public void ChangeMode(ZalvaLor.CustomEnum.CurrentSettingMode settingMode)
+        public void ChangeMode(ZalvaLor.GardeFenInkCanvas.CurrentSettingMode settingMode)
         {
             mainInkCanvas.CurrSettingMode = settingMode;
             mainInkCanvas.graphicMode = false;
@@ -955,32 +952,32 @@ namespace JalteLor
             tempCim = CustomEnum.CurrentInkMode.PAINT;
             // BASE strokes map to SINGLE or MULTIPLE and HARD strokes to PENCIL or MULTIPLE,
             // depending on SingleWriteModeFlag. Any other stroke type maps to MULTIPLE.
-            if (GetInstance().mainInkCanvas.strokeType == CustomStrokes.StrokeType.BASE)
+            if (GetInstance().mainInkCanvas.strokeType == ZalvaLor.CustomStrokes.StrokeType.BASE)
             {
-                if (GetInstance().mainInkCanvas.SingleWriteModeFlag)
+                if (ZalvaLor.GardeFenInkCanvas.SingleWriteModeFlag)
                 {
-                    ChangeMode(ZalvaLor.CustomEnum.CurrentSettingMode.SINGLE);
+                    ChangeMode(ZalvaLor.GardeFenInkCanvas.CurrentSettingMode.SINGLE);
                 }
                 else
                 {
-                    ChangeMode(ZalvaLor.CustomEnum.CurrentSettingMode.MULTIPLE);
+                    ChangeMode(ZalvaLor.GardeFenInkCanvas.CurrentSettingMode.MULTIPLE);
                 }
             }
-            else if (GetInstance().mainInkCanvas.strokeType == CustomStrokes.StrokeType.HARD)
+            else if (GetInstance().mainInkCanvas.strokeType == ZalvaLor.CustomStrokes.StrokeType.HARD)
             {
-                if (GetInstance().mainInkCanvas.SingleWriteModeFlag)//如果是单笔说
+                if (ZalvaLor.GardeFenInkCanvas.SingleWriteModeFlag)//如果是单笔说
                 {
-                    ChangeMode(ZalvaLor.CustomEnum.CurrentSettingMode.PENCIL);
+                    ChangeMode(ZalvaLor.GardeFenInkCanvas.CurrentSettingMode.PENCIL);
                 }
                 else
                 {
-                    ChangeMode(ZalvaLor.CustomEnum.CurrentSettingMode.MULTIPLE);
+                    ChangeMode(ZalvaLor.GardeFenInkCanvas.CurrentSettingMode.MULTIPLE);
                 }
 
             }
             else
             {
-                ChangeMode(ZalvaLor.CustomEnum.CurrentSettingMode.MULTIPLE);
+                ChangeMode(ZalvaLor.GardeFenInkCanvas.CurrentSettingMode.MULTIPLE);
             }
 
         }
@@ -1225,7 +1222,7 @@ namespace JalteLor
                     int index = 0;
                     foreach (var child in inkCanvasGrid.Children)
                     {
-                        ControlPreview controlp = PreviewList_View.AddView((PathGrid)child);
+                        ViewInkCanvas controlp = PreviewList_View.AddView((PathGrid)child);
                         controlp.SetInkPic(inkNames[index++]);
                     }
 
@@ -1242,7 +1239,7 @@ namespace JalteLor
                     // The current preview is highlighted only while the preview list is open.
                     if (PreviewList_View.Visibility == Visibility.Visible)
                     {
-                        var cp = (ControlPreview)PreviewList_View.leftCanvas.Children[currentGridNum - 1];
+                        var cp = (ViewInkCanvas)PreviewList_View.leftCanvas.Children[currentGridNum - 1];
                         cp.ShowAdd();
                     }
                 }
@@ -1336,7 +1333,7 @@ namespace JalteLor
             int index = 0;
             foreach (var child in inkCanvasGrid.Children)
             {
-                ControlPreview controlp = PreviewList_View.AddView((PathGrid)child);
+                ViewInkCanvas controlp = PreviewList_View.AddView((PathGrid)child);
                 if (!isOpenHmf)
                 {
                     controlp.SetInkPic(inkNames[index++]);
@@ -1356,7 +1353,7 @@ namespace JalteLor
                 PreviewList_View.sfScrollView.ScrollToVerticalOffset((currentGridNum - 3) * 171 + 85);
             }
 
-            ControlPreview cp = (ControlPreview)PreviewList_View.leftCanvas.Children[currentGridNum - 1];
+            ViewInkCanvas cp = (ViewInkCanvas)PreviewList_View.leftCanvas.Children[currentGridNum - 1];
             cp.ShowAdd();
         }
         #endregion
@@ -1379,10 +1376,10 @@ namespace JalteLor
                     int ii = 0;
                     foreach (var child in GetInstance().PreviewList_View.leftCanvas.Children)
                     {
-                        if (child is ControlPreview)
+                        if (child is ViewInkCanvas)
                         {
-                            var p = child as ControlPreview;
-                            // ii counts only ControlPreview children, which lines up with inkNames
+                            var p = child as ViewInkCanvas;
+                            // ii counts only ViewInkCanvas children, which lines up with inkNames
                             // while the list holds exactly one preview per page.
                             p.SetInkPic(GetInstance().inkNames[ii++]);
                         }
@@ -1452,25 +1449,25 @@ namespace JalteLor
                         // Each known stroke type has its StrokeNum cleared and is replayed through
                         // its own draw routine. Any other stroke type in the collection is
                         // skipped.
-                        stroke.StrokeNum = string.Empty;
+                        stroke.strokeNum = string.Empty;
                         mainInkCanvas.drawPath(stroke);
                     }
                     else if (sc[j] is ZalvaLor.FigureStroke)
                     {
                         ZalvaLor.FigureStroke figureStroke = sc[j] as ZalvaLor.FigureStroke;
-                        figureStroke.StrokeNum = string.Empty;
+                        figureStroke.strokeNum = string.Empty;
                         mainInkCanvas.redraw_Figure(figureStroke);
                     }
                     else if (sc[j] is ZalvaLor.CustomStorke.HardStroke)
                     {
                         ZalvaLor.CustomStorke.HardStroke hStroke = sc[j] as ZalvaLor.CustomStorke.HardStroke;
-                        hStroke.StrokeNum = string.Empty;
+                        hStroke.strokeNum = string.Empty;
                         mainInkCanvas.DrawHardPath(hStroke, false);
                     }
                     else if (sc[j] is ZalvaLor.CustomStorke.HighlighterStroke)
                     {
                         ZalvaLor.CustomStorke.HighlighterStroke huastroke = sc[j] as ZalvaLor.CustomStorke.HighlighterStroke;
-                        huastroke.StrokeNum = string.Empty;
+                        huastroke.strokeNum = string.Empty;
                         mainInkCanvas.DrawHighlighterPath(huastroke);
                     }
                 }
@@ -1478,7 +1475,7 @@ namespace JalteLor
             //绘制表格
             if (oc.excel_grids != null)
             {
-                foreach (ZalvaLor.SmartExcelNS.SmartExcel sm in oc.excel_grids)
+                foreach (ZalvaLor.ExcelGrid sm in oc.excel_grids)
                 {
                     mainInkCanvas.currPathGrid.Children.Add(sm);
                     mainInkCanvas.currPathGrid.excel_grids.Add(sm);
@@ -1495,12 +1492,12 @@ namespace JalteLor
         /// </summary>
         public void changePage(PathGrid pathGrid)
         {
-            foreach (ControlPreview cp in PreviewList_View.leftCanvas.Children)
+            foreach (ViewInkCanvas cp in PreviewList_View.leftCanvas.Children)
             {
                 cp.HiddenAdd();
             }
             LView_ChangeInkCanvas(pathGrid,false);
-            ControlPreview cpp = (ControlPreview)PreviewList_View.leftCanvas.Children[currentGridNum - 1];
+            ViewInkCanvas cpp = (ViewInkCanvas)PreviewList_View.leftCanvas.Children[currentGridNum - 1];
             cpp.ShowAdd();
         }
 
@@ -1579,7 +1576,7 @@ namespace JalteLor
                 int index = 0;
                 foreach (var child in inkCanvasGrid.Children)
                 {
-                    ControlPreview controlp = PreviewList_View.AddView((PathGrid)child);
+                    ViewInkCanvas controlp = PreviewList_View.AddView((PathGrid)child);
                     controlp.SetInkPic(inkNames[index++]);
                 }
 
@@ -1591,11 +1588,11 @@ namespace JalteLor
                 {
                     PreviewList_View.sfScrollView.ScrollToVerticalOffset((currentGridNum - 3) * 171 + 85);
                 }
-                foreach (ControlPreview cp in PreviewList_View.leftCanvas.Children)
+                foreach (ViewInkCanvas cp in PreviewList_View.leftCanvas.Children)
                 {
                     cp.HiddenAdd();
                 }
-                ControlPreview cpp = (ControlPreview)PreviewList_View.leftCanvas.Children[currentGridNum - 1];
+                ViewInkCanvas cpp = (ViewInkCanvas)PreviewList_View.leftCanvas.Children[currentGridNum - 1];
                 cpp.ShowAdd();
             }
         }
@@ -1636,7 +1633,7 @@ namespace JalteLor
                 int index = 0;
                 foreach (var child in inkCanvasGrid.Children)
                 {
-                    ControlPreview controlp = PreviewList_View.AddView((PathGrid)child);
+                    ViewInkCanvas controlp = PreviewList_View.AddView((PathGrid)child);
                     controlp.SetInkPic(inkNames[index++]);
                 }
 
@@ -1648,11 +1645,11 @@ namespace JalteLor
                 {
                     PreviewList_View.sfScrollView.ScrollToVerticalOffset((currentGridNum - 3) * 171 + 85);
                 }
-                foreach (ControlPreview cp in PreviewList_View.leftCanvas.Children)
+                foreach (ViewInkCanvas cp in PreviewList_View.leftCanvas.Children)
                 {
                     cp.HiddenAdd();
                 }
-                ControlPreview cpp = (ControlPreview)PreviewList_View.leftCanvas.Children[currentGridNum - 1];
+                ViewInkCanvas cpp = (ViewInkCanvas)PreviewList_View.leftCanvas.Children[currentGridNum - 1];
                 cpp.ShowAdd();
                 if (type == "undo")
                 {
@@ -1885,7 +1882,7 @@ namespace JalteLor
                 {
                     int ii = Convert.ToInt32(t.Tag);
                     CanvasCaptureUtils.GetCanvasCapture(mainInkCanvas.currPathGrid, inkNames[ii], inkCanvasGrid);
-                    ControlPreview cp = (ControlPreview)PreviewList_View.leftCanvas.Children[ii];
+                    ViewInkCanvas cp = (ViewInkCanvas)PreviewList_View.leftCanvas.Children[ii];
                     cp.SetInkPic(inkNames[ii]);
                     foreach (PathGrid child in inkCanvasGrid.Children)
                     {
@@ -3194,6 +3191,80 @@ namespace JalteLor
                 }
             }
             return null;
+        }
+        #endregion
+
+        #region 顶部工具栏、页面缩略图背景、课堂笔迹
+        /// <summary>
+        /// The background the page thumbnails show: the board's current one.
+        /// </summary>
+        public PathGrid.SelectedBackgroundManage defaultBackground
+        {
+            get { return currBackground; }
+        }
+
+        /// <summary>
+        /// A new brush for a kind of background, from the config as on start: the colour, the
+        /// custom picture beside the exe, else the built-in picture.
+        /// </summary>
+        public Brush GetBkSetNew(PathGrid.SelectedBackgroundManage bk)
+        {
+            ExeConfigurationFileMap map = new ExeConfigurationFileMap();
+            map.ExeConfigFilename = System.Windows.Forms.Application.StartupPath + "\\JalteLor.exe.config";
+            Configuration cfg = ConfigurationManager.OpenMappedExeConfiguration(map, ConfigurationUserLevel.None);
+            AppSettingsSection appSection = (AppSettingsSection)cfg.AppSettings;
+            if (bk == PathGrid.SelectedBackgroundManage.COLOR)
+            {
+                return (Brush)new BrushConverter().ConvertFromString(appSection.Settings["BackgroundColor"].Value);
+            }
+            if (bk == PathGrid.SelectedBackgroundManage.CUSTOMIMG)
+            {
+                string path = System.Windows.Forms.Application.StartupPath + "\\" + appSection.Settings["BackgroundImagePath"].Value;
+                if (File.Exists(path))
+                {
+                    return new ImageBrush(FileUtils.getThumbnailImg(path));
+                }
+            }
+            return new ImageBrush(new BitmapImage(new Uri("img/lc_background.png", UriKind.Relative)));
+        }
+
+        /// <summary>
+        /// Places the top menu bar where the classroom side asks, in screen pixels.
+        /// </summary>
+        public void ResetLocationForUcMenuBarGrid(int left, int top, int width, int height)
+        {
+            UcMenuBarGrid.Margin = new Thickness(left - this.Left, top - this.Top, 0, 0);
+            UcMenuBarGrid.Width = width;
+            UcMenuBarGrid.Height = height;
+        }
+
+        public void hiddenUcMenuBarGrid()
+        {
+            UcMenuBarGrid.Visibility = Visibility.Collapsed;
+        }
+
+        public void showUcMenuBarGrid()
+        {
+            UcMenuBarGrid.Visibility = Visibility.Visible;
+        }
+
+        /// <summary>
+        /// Draws the board again from the newest file of the minute cache (the one power-loss
+        /// recovery offers). Like a recovery, it does not count as an opened board file.
+        /// </summary>
+        public void LoadRemoteStroke()
+        {
+            if (!Directory.Exists(tempJalteLor))
+            {
+                return;
+            }
+            FileInfo last = new DirectoryInfo(tempJalteLor).GetFiles().OrderByDescending(f => f.LastWriteTime).FirstOrDefault();
+            if (last == null)
+            {
+                return;
+            }
+            loadHmfFile(last.FullName);
+            isWhiteBoardOpend = false;
         }
         #endregion
 

@@ -19,12 +19,19 @@ namespace JalteLor
             InitializeComponent();
         }
 
+        /// <summary>
+        /// The add buttons above and below the thumbnail show on the current page's only.
+        /// </summary>
         public void ShowAdd()
         {
+            topAddBtn.Visibility = Visibility.Visible;
+            bottomAddBtn.Visibility = Visibility.Visible;
         }
 
         public void HiddenAdd()
         {
+            topAddBtn.Visibility = Visibility.Collapsed;
+            bottomAddBtn.Visibility = Visibility.Collapsed;
         }
 
         /// <summary>

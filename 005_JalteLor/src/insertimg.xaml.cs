@@ -87,9 +87,9 @@ namespace JalteLor
                 {
                     foreach (var g in stackPanelTab.Children)
                     {
-                        if (g is ControlPictureTab)
+                        if (g is PictureTab)
                         {
-                            ControlPictureTab pt = g as ControlPictureTab;
+                            PictureTab pt = g as PictureTab;
                             if (pt.getName().Equals("本地图片"))
                             {
                                 Pt_selectClick(null, pt);
@@ -111,7 +111,7 @@ namespace JalteLor
             {
                 Directory.CreateDirectory(GlobalConst.localPath);
             }
-            ControlPictureTab cp = new ControlPictureTab();
+            PictureTab cp = new PictureTab();
             cp.selectClick += Pt_selectClick;
             cp.setName("本地图片");
             cp.setChecked(true);
@@ -142,7 +142,7 @@ namespace JalteLor
                         // Only ready fixed or removable drives other than C:\ and D:\ get a tab.
                         if (!d.Name.Trim().Equals(@"C:\") && !d.Name.Trim().Equals(@"D:\"))
                         {
-                            ControlPictureTab pt = new ControlPictureTab();
+                            PictureTab pt = new PictureTab();
                             pt.selectClick += Pt_selectClick;
                             if (d.DriveType == DriveType.Fixed)
                             {
@@ -191,7 +191,7 @@ namespace JalteLor
             {
                 // Tab 0 is always the local folder added above. Errors are logged rather than
                 // thrown, so a device message cannot break the hook.
-                wrapPanelUpdate(((ControlPictureTab)stackPanelTab.Children[0]).getFilePath(), "");
+                wrapPanelUpdate(((PictureTab)stackPanelTab.Children[0]).getFilePath(), "");
             }
             catch (Exception e)
             {
@@ -382,7 +382,7 @@ namespace JalteLor
                 }
             } 
         }
-        private void Pt_selectClick(object sender, ControlPictureTab d)
+        private void Pt_selectClick(object sender, PictureTab d)
         {
             try
             {
@@ -390,7 +390,7 @@ namespace JalteLor
                 scrList.ScrollToTop();
                 // Checking is exclusive, so exactly one tab is checked afterwards. Search and
                 // paging rely on finding that tab.
-                foreach (ControlPictureTab pt in stackPanelTab.Children)
+                foreach (PictureTab pt in stackPanelTab.Children)
                 {
                     pt.setChecked(false);
                 }
@@ -420,7 +420,7 @@ namespace JalteLor
             {
                 changeText = "";
                 wrapPanel.Children.Clear();
-                foreach (ControlPictureTab pt in stackPanelTab.Children)
+                foreach (PictureTab pt in stackPanelTab.Children)
                 {
                     if (pt.getChecked())
                     {
@@ -457,7 +457,7 @@ namespace JalteLor
             // through the dispatcher.
             this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
             {
-                foreach (ControlPictureTab pt in stackPanelTab.Children)
+                foreach (PictureTab pt in stackPanelTab.Children)
                 {
                     if (pt.getChecked())
                     {
@@ -674,14 +674,14 @@ namespace JalteLor
             {
                 if (num == 0)
                 {
-                    if (name.Equals(((ControlPictureTab)stackPanelTab.Children[i]).getName()))
+                    if (name.Equals(((PictureTab)stackPanelTab.Children[i]).getName()))
                     {
                         isSame = true;
                     }
                 }
                 else
                 {
-                    if ((name+"(" +num+")").Equals(((ControlPictureTab)stackPanelTab.Children[i]).getName()))
+                    if ((name+"(" +num+")").Equals(((PictureTab)stackPanelTab.Children[i]).getName()))
                     {
                         isSame = true;
                     }

@@ -2,13 +2,8 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
-using JalteLor.cs.CommonObject;
 using System.Runtime.CompilerServices;
-using JalteLor.cs.DialogObject;
-using JalteLor.Sketchpad.CommonObject;
 using Microsoft.VisualBasic.FileIO;
-using ZalvaLor.Control;
-using JalteLor.Sketchpad;
 using System.Windows.Automation;
 
 namespace JalteLor.ToastXaml

@@ -9,7 +9,6 @@ using System.Drawing.Imaging;
 
 using System.Drawing.Drawing2D;
 using Common;
-using JalteLor.ViewModels;
 
 using ZalvaLor;
 using JalteLor.Util;

@@ -1,4 +1,3 @@
-using Framework.SocketServer.CmdMessages;
 using Newtonsoft.Json;
 using System;
 

@@ -38,9 +38,9 @@ namespace JalteLor.ToastXaml
 
         /// <summary>
         /// While a window exists, cb is ignored and the existing window keeps the callback it was
-        /// created with.
+        /// created with. The settings window asks without one for the open window.
         /// </summary>
-        public static MailShare getInstence(IMailShareCallback cb)
+        public static MailShare getInstence(IMailShareCallback cb = null)
         {
             if (ms == null)
             {
@@ -404,13 +404,13 @@ namespace JalteLor.ToastXaml
                 {
                     GlobalConst.SAGER_REC_LOG("set owner failed...\n" + exp.ToString(), GlobalConst.DebugLevelType.Production);
                 }
-                cd.sure += new CommonDialog.SURE(() =>
+                cd.cancle += new CommonDialog.CANCLECLICK(() =>
                 {
                     resetUI();
-                    GlobalConst.SAGER_REC_LOG("sure pressed...", GlobalConst.DebugLevelType.Production);
+                    GlobalConst.SAGER_REC_LOG("cancle pressed...", GlobalConst.DebugLevelType.Production);
                     cd.CloseDialog();
                 });
-                cd.cancle += new CommonDialog.CANCLECLICK(() =>
+                cd.sure += new CommonDialog.SURE(() =>
                 {
                     resetUI();
                     string cmdstr = "DD FF 00 06 C1 FF 00 17 01";
@@ -419,7 +419,7 @@ namespace JalteLor.ToastXaml
                     string xor = MainWindow.GetInstance().CalcXOR("06 C1 FF 00 17 01");
                     cmdstr = cmdstr + " " + xor + " BB CC";
                     MainWindow.GetInstance().SendCMDMsg(cmdstr, "12005");
-                    GlobalConst.SAGER_REC_LOG("cancle pressed...", GlobalConst.DebugLevelType.Production);
+                    GlobalConst.SAGER_REC_LOG("sure pressed...", GlobalConst.DebugLevelType.Production);
                     cd.CloseDialog();
                 });
                 cd.Show();

@@ -1,10 +1,8 @@
-using JalteLor.GardeFen;
 using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Xml;
-using WindowsFormsApplicationPro.MyUnit;
 
 namespace JalteLor.ToastXaml
 {

@@ -1,5 +1,6 @@
 using System;
 using System.Windows;
+using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 
@@ -11,7 +12,7 @@ namespace JalteLor.ToastXaml
     public partial class MyNotification : Window
     {
 
-        private static MyNotification myNot = null;
+        public static MyNotification myNot = null;
         /// <summary>
         /// A lazily created shared toast. MyTimerTick clears it, so the first call after a toast
         /// hides builds a new window.
@@ -28,10 +29,43 @@ namespace JalteLor.ToastXaml
 
         private DispatcherTimer _myTimer;
 
+        /// <summary>
+        /// Keys pressed while the toast has the focus, handed on to the window that showed it.
+        /// </summary>
+        public delegate void KEY_DOWN(KeyEventArgs e);
+        public event KEY_DOWN key_down;
+
         public MyNotification()
         {
             InitializeComponent();
             this.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+            this.KeyDown += (sender, e) =>
+            {
+                if (key_down != null)
+                {
+                    key_down(e);
+                }
+            };
+        }
+
+        /// <summary>
+        /// Text only, without taking the focus.
+        /// </summary>
+        public void showMessage(string showText)
+        {
+            showMessage(showText, false, false);
+        }
+
+        /// <summary>
+        /// Text with or without the image; activate lets the toast take the keyboard focus, whose
+        /// keys then reach key_down (the page number toast while paging with the keys).
+        /// </summary>
+        public void showMessage(string showText, bool showImg, bool activate)
+        {
+            this.ShowActivated = activate;
+            showWindow();
+            this.content.Text = showText;
+            this.image.Visibility = showImg ? Visibility.Visible : Visibility.Hidden;
         }
 
         public void showMessage(string showText, Window mainWindow)

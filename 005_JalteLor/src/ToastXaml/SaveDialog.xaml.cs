@@ -15,6 +15,7 @@ namespace JalteLor.ToastXaml
     using System.Xml;
     using Common;
     using ZalvaLor;
+    using Album.customXaml;
     using MessageBox = System.Windows.MessageBox;
     using Application = System.Windows.Application;
 

@@ -141,17 +141,19 @@ namespace JalteLor.ToastXaml
             t.Start();
         }
         /// <summary>
-        /// Second attempt against the fixed IP address with a different endpoint name; every
+        /// Second attempt against the configured service address with a different endpoint name; every
         /// failure here ends in onFail.
         /// </summary>
         private void shareByIp(string flog, string date, string Archive)
         {
+            // The service address is the serviceBaseUrl setting of JalteLor.exe.config.
+            string serviceBaseUrl = JalteLor.MainWindow.GetInstance().serviceBaseUrl;
             System.Threading.Thread t = new System.Threading.Thread(new ThreadStart(() =>
             {
                 try
                 {
                     Common.GlobalConst.SAGER_REC_LOG("shareByIp start", Common.GlobalConst.DebugLevelType.Normal);
-                    flog = Common.RestfulServiceHelper.syncInvokeIncFile<string>("http://203.0.113.10:80/GardeFenRestfulServices", "shareWithPicShow.json", date + "会议纪要", Archive);
+                    flog = Common.RestfulServiceHelper.syncInvokeIncFile<string>(serviceBaseUrl, "shareWithPicShow.json", date + "会议纪要", Archive);
                     this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(
                            delegate
                            {

@@ -283,8 +283,8 @@ namespace JalteLor.ToastXaml
             xDoc.Save(fileName);
             SinglePerson.IsChecked = true;
             ManyPerson.IsChecked = false;
-            MainWindow.GetInstance().mainInkCanvas.SingleWriteModeFlag = true;
-            if (MainWindow.GetInstance().mainInkCanvas.CurrSettingMode != CustomEnum.CurrentSettingMode.BgSelected)//背景选择模式下不切换画笔
+            ZalvaLor.GardeFenInkCanvas.SingleWriteModeFlag = true;
+            if (MainWindow.GetInstance().mainInkCanvas.CurrSettingMode != ZalvaLor.GardeFenInkCanvas.CurrentSettingMode.BgSelected)//背景选择模式下不切换画笔
             {
                 MainWindow.GetInstance().ChangePen();
             }
@@ -326,13 +326,13 @@ namespace JalteLor.ToastXaml
             xDoc.Save(fileName);
             ManyPerson.IsChecked = true;
             SinglePerson.IsChecked = false;
-            MainWindow.GetInstance().mainInkCanvas.SingleWriteModeFlag = false;
+            ZalvaLor.GardeFenInkCanvas.SingleWriteModeFlag = false;
             MainWindow.GetInstance().graphicModeFlag = false;
             MainWindow.GetInstance().mainInkCanvas.graphicMode = false;
             MainWindow.GetInstance().mainInkCanvas.gridMode = false;
             penFrontSwitch.Source = new BitmapImage(new Uri("/img/1080P/ic_switch_off_68x36.png", UriKind.Relative));
             penFrontSwitchSlider.Margin = new Thickness(0, 0, 18, 0);
-            if (MainWindow.GetInstance().mainInkCanvas.CurrSettingMode != CustomEnum.CurrentSettingMode.BgSelected)//背景选择模式下不切换画笔
+            if (MainWindow.GetInstance().mainInkCanvas.CurrSettingMode != ZalvaLor.GardeFenInkCanvas.CurrentSettingMode.BgSelected)//背景选择模式下不切换画笔
             {
                 MainWindow.GetInstance().ChangePen();
             }

@@ -1,5 +1,4 @@
 using JalteLor;
-using JalteLor.RemoteClass;
 using ZalvaLor;
 using Common;
 
