@@ -175,6 +175,8 @@ namespace JalteLor
         public MainWindow()
         {
             _instance = this;
+            // The undo history is chosen when the canvas first creates its tool, so before the window is built.
+            ToolDefFactory.UsingRedoUndo = Util.ConfigUtil.UsingRedoUndo;
             InitializeComponent();
         }
         private void Window_Loaded(object sender, RoutedEventArgs e)
@@ -317,6 +319,16 @@ namespace JalteLor
             mainInkCanvas.Visibility = Visibility.Visible;
             mainInkCanvas.currPathGrid = PathGrid_Canvas;
             mainInkCanvas.currPathGrid.BackgroundManage = currBackground;
+
+            // 课堂代理：本地通信、远程同步服务器、画板和扩展命令的发送
+            ZaldaLor.IClassProxy classProxy = ZaldaLor.Impl.ClassProxyFactory.ClassProxy;
+            classProxy.StartLocalCommunication(new JalteLor.Class.LocalHandle(this, mainInkCanvas));
+            GardeFenRemote.HiRemoteFactory.Client.SetMQTT(Util.ConfigUtil.MqttIP, Util.ConfigUtil.MqttPort);
+            classProxy.SetCanvas(mainInkCanvas);
+            classProxy.IsBoardWriteAble = () => Util.ConfigUtil.IsWriteAble;
+            ProcessProxy.SendToRemote = extends => classProxy.SendToRemote(new PointItem { CmdAction = PointItem.CommandAction.Extends, ExtendsInfo = extends });
+            ucMenuBar.StartProcessAction = name => ProcessProxy.OnProcess(name, null, null);
+            ucMenuBar.UsingRedoUndo = Util.ConfigUtil.UsingRedoUndo;
 
             DispatcherTimer dt = new DispatcherTimer();
             Lable_time.Text = System.DateTime.Now.ToString("HH:mm");
