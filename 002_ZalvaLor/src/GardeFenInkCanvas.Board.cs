@@ -410,5 +410,28 @@ namespace ZalvaLor
             behavior.Attach(figure);
             figure.ManipulationCompleted += (s, e) => figure.Center = figure.RenderTransform.Transform(new Point(figure.Width / 2, figure.Height / 2));
         }
+
+        /// <summary>
+        /// The page lies under the ink, so a finger on one of its stock figures is handed to that
+        /// figure: the figure takes the touch, and its manipulation (the behaviour attached in
+        /// PlaceFigure) starts from that capture. Returns whether a figure took the touch.
+        /// </summary>
+        private bool TouchFigure(TouchEventArgs e)
+        {
+            HitTestResult hit = VisualTreeHelper.HitTest(currPathGrid, e.GetTouchPoint(currPathGrid).Position);
+            DependencyObject element = hit?.VisualHit;
+            while (element != null && element != currPathGrid && !(element is ControlFigure))
+            {
+                element = VisualTreeHelper.GetParent(element);
+            }
+            ControlFigure figure = element as ControlFigure;
+            if (figure == null || !currPathGrid.figureList.Contains(figure))
+            {
+                return false;
+            }
+            figure.CaptureTouch(e.TouchDevice);
+            e.Handled = true;
+            return true;
+        }
     }
 }

@@ -21,9 +21,9 @@ namespace ZalvaLor
 
     public partial class GardeFenInkCanvas : Grid, IDrawHandle
     {
-        // The whiteboard's names for the same modes are aliases at the end; new modes go before MOVE's aliases.
-        public enum CurrentSettingMode { WRITE_ERASE, SELECT, SELECT_DELETE, ERASE, Normal, MOVE, BgSelected,
-            PAINT = WRITE_ERASE, MULTIPLE = WRITE_ERASE, SINGLE = WRITE_ERASE, SINGLEWRITE = WRITE_ERASE, SINGLETOUCH = WRITE_ERASE, PENCIL = WRITE_ERASE, ERASER = ERASE };
+        // The whiteboard's names for the same modes are aliases at the end (MOVE: pictures and selections move in SELECT).
+        public enum CurrentSettingMode { WRITE_ERASE, SELECT, SELECT_DELETE, ERASE, Normal, BgSelected,
+            MOVE = SELECT, PAINT = WRITE_ERASE, MULTIPLE = WRITE_ERASE, SINGLE = WRITE_ERASE, SINGLEWRITE = WRITE_ERASE, SINGLETOUCH = WRITE_ERASE, PENCIL = WRITE_ERASE, ERASER = ERASE };
 
         private enum OperMode { TOUCH, MOUSE };
 
@@ -3827,10 +3827,6 @@ namespace ZalvaLor
             {
                 return;
             }
-            if (!UsingMouseWrite)
-            {
-                return;
-            }
             if (currOperMode == CurrentOperationMode.SELECT || currOperMode == CurrentOperationMode.SELECT_DELETE)
             {
                 if (currOperMode == CurrentOperationMode.SELECT_DELETE)
@@ -3838,6 +3834,10 @@ namespace ZalvaLor
                     selectDown();
                 }
                 select_down(OperMode.MOUSE, e.GetPosition(this).X, e.GetPosition(this).Y);
+                return;
+            }
+            if (!UsingMouseWrite)
+            {
                 return;
             }
             this.Cursor = Cursors.None;
@@ -3861,10 +3861,6 @@ namespace ZalvaLor
 
         public void GardeFenInkCanvas_PreviewMouseMove(object sender, MouseEventArgs e)
         {
-            if (!UsingMouseWrite)
-            {
-                return;
-            }
             if (!IsWriteAble)
             {
                 return;
@@ -3892,6 +3888,10 @@ namespace ZalvaLor
                         SelectPathStroke.StylusPoints.Add(new StylusPoint(e.GetPosition(this).X, e.GetPosition(this).Y));
                     }
                 }
+                return;
+            }
+            if (!UsingMouseWrite)
+            {
                 return;
             }
             if (!MouseDownInCanvas)
@@ -3953,6 +3953,10 @@ namespace ZalvaLor
             UsingMouseWrite = false;
             SetCursorStatusAction();
             if (!IsWriteAble)
+            {
+                return;
+            }
+            if (TouchFigure(e))
             {
                 return;
             }

@@ -26,6 +26,7 @@ namespace JalteLor
         public ControlBrushToolColorSelect()
         {
             InitializeComponent();
+            sliSize.ValueChanged += sliSize_ValueChanged;
         }
         private void sliSize_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {

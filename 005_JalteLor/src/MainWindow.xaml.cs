@@ -319,6 +319,15 @@ namespace JalteLor
             mainInkCanvas.Visibility = Visibility.Visible;
             mainInkCanvas.currPathGrid = PathGrid_Canvas;
             mainInkCanvas.currPathGrid.BackgroundManage = currBackground;
+            // 画板读取的设置
+            ZalvaLor.GardeFenInkCanvas.UsingMouseWrite = Util.ConfigUtil.UsingMouseWrite;
+            ZalvaLor.GardeFenInkCanvas.IgnoreLongStroke = Util.ConfigUtil.IgnoreLongStroke;
+            ZalvaLor.GardeFenInkCanvas.IsUsingTouchErase = Util.ConfigUtil.IsUsingTouchErase;
+            mainInkCanvas.UsingAreaSelect = Util.ConfigUtil.UsingAreaSelect;
+            mainInkCanvas.IsAddPointInDown = Util.ConfigUtil.IsAddPointInDown;
+            mainInkCanvas.WriteAble = () => Util.ConfigUtil.IsWriteAble;
+            // 触摸书写时隐藏光标，鼠标书写时显示
+            ZalvaLor.GardeFenInkCanvas.SetCursorStatusAction = () => mainInkCanvas.Cursor = ZalvaLor.GardeFenInkCanvas.UsingMouseWrite ? Cursors.Arrow : Cursors.None;
 
             // 课堂代理：本地通信、远程同步服务器、画板和扩展命令的发送
             ZaldaLor.IClassProxy classProxy = ZaldaLor.Impl.ClassProxyFactory.ClassProxy;

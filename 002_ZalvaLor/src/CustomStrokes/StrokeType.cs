@@ -2,7 +2,8 @@ namespace ZalvaLor.CustomStrokes
 {
     /// <summary>
     /// The pen the board draws with. BASE and HARD are the names the mode switch uses for the
-    /// soft and the hard pen.
+    /// soft and the hard pen; DiffusionStroke and HyalineBrush the names the colour panel uses
+    /// for the hard pen and the highlighter.
     /// </summary>
     public enum StrokeType
     {
@@ -13,10 +14,10 @@ namespace ZalvaLor.CustomStrokes
         Texture,
         CustomPolyLine,
         CustomImg,
-        HyalineBrush,
-        DiffusionStroke,
         CalligraphyBrush,
         BASE = Soft,
-        HARD = Hard
+        HARD = Hard,
+        DiffusionStroke = Hard,
+        HyalineBrush = Highlighter
     }
 }
