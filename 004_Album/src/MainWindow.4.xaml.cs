@@ -230,10 +230,12 @@ namespace Album
             // clears the selection.
             dyn.sure += new DialogYesOrNo.SUREORCANCLE(() =>
             {
+                dyn.Close();
                 DeleItems(e);
             });
             dyn.cancel += new DialogYesOrNo.SUREORCANCLE(() =>
             {
+                dyn.Close();
                 SingleButtonClick();
                 ClearALLSelectAndSingleSelect();
 

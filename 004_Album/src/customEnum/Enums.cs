@@ -11,9 +11,10 @@ namespace Album.customEnum
         MEDIA_WATERFALL,
         ALBUM_MEDIA_WATERFALL,
         ALBUM_MEDIA_HANGER,
-        ALBUM_WRAPPANEL,
         ALBUM_CONTENT,
-        ALL_SCREEN
+        ALL_SCREEN,
+        // The album time line lays its albums out in a row: the same layout under its older name.
+        ALBUM_WRAPPANEL = ALBUM_TIME_LINE
     }
 
     /// <summary>

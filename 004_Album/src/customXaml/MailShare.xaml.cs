@@ -492,6 +492,11 @@ namespace Album.customXaml
                     msg.BodyEncoding = Encoding.UTF8;
                     msg.IsBodyHtml = true;
                     msg.Priority = MailPriority.High;
+                    // The selected pictures and videos go out as attachments.
+                    foreach (String filePath in shareList)
+                    {
+                        msg.Attachments.Add(new System.Net.Mail.Attachment(filePath));
+                    }
                     // TestNetwork throws when the probe fails or the port is not a number; the
                     // outer catch then ends this thread without calling onResult, so the loading
                     // view stays up.
