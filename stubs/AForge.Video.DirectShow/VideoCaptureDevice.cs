@@ -1,5 +1,5 @@
 // Replaces AForge.Video.DirectShow's FilterCategory, FilterInfoCollection, VideoCaptureDevice and
-// VideoCapabilities: a plain stand-in over the one stand-in camera that DirectShowLib's stub lists.
+// VideoCapabilities: a plain stand-in over the cameras that DirectShowLib's stub lists.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
