@@ -1,7 +1,10 @@
 // Replaces Microsoft.Surface.Presentation.Controls.ScatterViewItem (Surface SDK): a ContentControl that
 // moves, scales and rotates with WPF manipulation (touch) events, as far as CanMove, CanScale and CanRotate
 // allow, and reports each step and the end through ContainerManipulationDelta/ContainerManipulationCompleted.
+// One finger stays mouse input (WPF promotes a touch to mouse events only while no manipulation takes it), so
+// mouse handlers run by touch too; a second finger starts the manipulation, which the first finger joins.
 using System;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -41,7 +44,6 @@ namespace Microsoft.Surface.Presentation.Controls
         public ScatterViewItem()
         {
             Template = template;
-            IsManipulationEnabled = true;
             RenderTransformOrigin = new Point(0.5, 0.5);
             RenderTransform = rotate;
             SizeChanged += (s, e) => Place();
@@ -112,6 +114,25 @@ namespace Microsoft.Surface.Presentation.Controls
             Canvas.SetTop(this, center.Y - CurrentHeight / 2);
         }
 
+        protected override void OnTouchDown(TouchEventArgs e)
+        {
+            base.OnTouchDown(e);
+            TouchDevice first = TouchesOver.FirstOrDefault(t => t != e.TouchDevice);
+            if (first != null && !IsManipulationEnabled)
+            {
+                // WPF adds this touch to the manipulation after this event; the first one is added here.
+                IsManipulationEnabled = true;
+                Manipulation.AddManipulator(this, first);
+                first.Deactivated += FirstTouchUp;
+            }
+        }
+
+        private void FirstTouchUp(object sender, EventArgs e)
+        {
+            ((TouchDevice)sender).Deactivated -= FirstTouchUp;
+            Manipulation.RemoveManipulator(this, (TouchDevice)sender);
+        }
+
         protected override void OnManipulationStarting(ManipulationStartingEventArgs e)
         {
             base.OnManipulationStarting(e);
@@ -149,6 +170,7 @@ namespace Microsoft.Surface.Presentation.Controls
         {
             base.OnManipulationCompleted(e);
             e.Handled = true;
+            IsManipulationEnabled = false;
             ContainerManipulationCompleted?.Invoke(this, new ContainerManipulationCompletedEventArgs());
         }
     }
