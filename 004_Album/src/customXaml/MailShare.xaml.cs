@@ -465,6 +465,7 @@ namespace Album.customXaml
                     client.DeliveryMethod = SmtpDeliveryMethod.Network;
                     //指定SMTP服务器  
                     client.Host = mailSendServer;
+                    client.Port = Int32.Parse(port);
                     // UseDefaultCredentials must be set before Credentials: setting it to true
                     // replaces the credentials, so swapping these two lines would drop the
                     // NetworkCredential and send without the mailbox password.

@@ -249,6 +249,7 @@ namespace JalteLor.ToastXaml
                         SmtpClient smtpClient = new SmtpClient();
                         smtpClient.DeliveryMethod = SmtpDeliveryMethod.Network;//指定电子邮件发送方式
                         smtpClient.Host = mailSendServer; //指定SMTP服务器
+                        smtpClient.Port = int.Parse(port);
                         // Assigning Credentials on the next line replaces the default credentials
                         // set here.
                         smtpClient.UseDefaultCredentials = true;
@@ -283,7 +284,7 @@ namespace JalteLor.ToastXaml
                         // Throws when the port is not a number or the connect does not finish
                         // within 5 s. Either way the outer catch reports failure and Send is never
                         // reached.
-                        TestNetwork("smtp.163.com", port);
+                        TestNetwork(mailSendServer, port);
 
                         // Send runs about 10 ms later on a timer thread. The handler stops the
                         // timer first so Send runs only once. Exceptions from Send land in the
