@@ -2,8 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Text;
-using System.Threading.Tasks;
+using System.Web.Script.Serialization;
 using Common;
 using Xunit;
 
@@ -20,43 +19,27 @@ namespace Tests
             return port;
         }
 
-        // Serves one request and answers with the given status; returns the request body as text.
-        static Task<string> ServeOnce(HttpListener listener, int status, string answer)
-        {
-            return Task.Run(() =>
-            {
-                var ctx = listener.GetContext();
-                string body = new StreamReader(ctx.Request.InputStream, Encoding.UTF8).ReadToEnd();
-                ctx.Response.StatusCode = status;
-                byte[] bytes = Encoding.UTF8.GetBytes(answer);
-                ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                ctx.Response.Close();
-                return ctx.Request.Url.AbsolutePath + "\n" + body;
-            });
-        }
-
+        // The QR share upload of both programs (ScanCodeShare.shareByIp / shareByDomain) against the share server.
         [Fact]
-        public void UploadSendsFileAndTitleAndReturnsAnswer()
+        public void QrShareUploadIsServedBack()
         {
-            string url = "http://127.0.0.1:" + FreePort() + "/share";
+            int port = FreePort();
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            var server = new ShareServer.ShareService(folder);
+            server.Start(port);
+            string url = "http://127.0.0.1:" + port + "/RestfulServices";
             string file = Path.GetTempFileName();
-            File.WriteAllText(file, "board-pages");
-            using (var listener = new HttpListener())
-            {
-                listener.Prefixes.Add(url + "/");
-                listener.Start();
-                var served = ServeOnce(listener, 200, "{\"code\":\"0\",\"result\":\"http://x/1\"}");
-                string answer = RestfulServiceHelper.syncInvokeIncFile<string>(url, "shareWithPicShow.json", "20261213 notes", file);
-                string request = served.Result;
-                Assert.StartsWith("/share/shareWithPicShow.json", request);
-                Assert.Contains("board-pages", request);
-                Assert.Contains("20261213 notes", request);
-                Assert.Contains("\"code\":\"0\"", answer);
+            byte[] zip = { 80, 75, 3, 4, 0, 255, 13, 10, 45, 45 };
+            File.WriteAllBytes(file, zip);
 
-                served = ServeOnce(listener, 500, "refused");
-                Assert.Equal("false", RestfulServiceHelper.syncInvokeIncFile<string>(url, "shareWithPicShow.json", "t", file));
-            }
+            string answer = RestfulServiceHelper.syncInvokeIncFile<string>(url, "shareWithPicShow.json", "20261213 notes", file);
+            Response res = new JavaScriptSerializer().Deserialize<Response>(answer);
+            Assert.Equal("0", res.code);
+            Assert.Equal(zip, new WebClient().DownloadData(res.result));
+            Assert.Equal("false", RestfulServiceHelper.syncInvokeIncFile<string>(url, "unknown.json", "t", file));
+            server.Stop();
             File.Delete(file);
+            Directory.Delete(folder, true);
         }
     }
 }

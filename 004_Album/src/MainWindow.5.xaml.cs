@@ -297,12 +297,10 @@ namespace Album
                         string exePath = System.Convert.ToString(ConfigurationManager.AppSettings["ShareBatExePath"]);
                         if (File.Exists(exePath))
                         {
-                            LogHelper.WriteLog("启动java包");
-                            //将java.exe所在路径作为工作目录
+                            LogHelper.WriteLog("启动分享服务");
+                            // The share server runs hidden, in its own folder.
                             string exeDir = Path.GetDirectoryName(exePath);
-                            // cd /d also switches drive. Both lines go to the same cmd.exe, so
-                            // share.jar is resolved relative to exeDir.
-                            RunCmd("cd /d \"" + exeDir + "\"", "javaw -Dfile.encoding=utf-8 -jar share.jar");
+                            Process.Start(new ProcessStartInfo(exePath) { WorkingDirectory = exeDir, WindowStyle = ProcessWindowStyle.Hidden });
                         }
                         else
                         {

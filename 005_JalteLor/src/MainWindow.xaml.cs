@@ -3108,8 +3108,8 @@ namespace JalteLor
         public static string wifiPassword = "123456";
         /// <summary>
         /// Runs only when ShareBatExeName is set in the app config and no process of that name is
-        /// running. GetProcessesByName takes the name without ".exe". It starts share.jar with
-        /// javaw from the folder of ShareBatExePath.
+        /// running. GetProcessesByName takes the name without ".exe". It starts the program of
+        /// ShareBatExePath, hidden, in its folder.
         /// </summary>
         private void startShareBat()
         {
@@ -3123,7 +3123,7 @@ namespace JalteLor
                     {
                         string shareBatPath = System.Convert.ToString(System.Configuration.ConfigurationManager.AppSettings["ShareBatExePath"]);
                         string folder = Path.GetDirectoryName(shareBatPath);
-                        RunCmd("cd /d \"" + folder + "\"", "javaw -Dfile.encoding=utf-8 -jar share.jar");
+                        System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(shareBatPath) { WorkingDirectory = folder, WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden });
                     }
                     catch (Exception e)
                     {
