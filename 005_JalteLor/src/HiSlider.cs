@@ -18,8 +18,8 @@ namespace JalteLor
 
         static HiSlider()
         {
-            // WPF looks up the default template by the HiSlider type, not Slider, so a style keyed
-            // to HiSlider must exist in the theme resources.
+            // WPF looks up the default template by the HiSlider type, not Slider, so a style for
+            // HiSlider must exist: the application resources (App.xaml) hold it.
             DefaultStyleKeyProperty.OverrideMetadata(typeof(HiSlider),   //显示控件样式
                 new FrameworkPropertyMetadata(typeof(HiSlider)));
         }
