@@ -2415,8 +2415,8 @@ namespace JalteLor
         #region 定时器
         /// <summary>
         /// Runs once, 10 ms after load, on a thread-pool thread. It registers wb_01 as the first
-        /// page's thumbnail name (inkCount is 1) and deletes the page and thumbnail caches left by
-        /// an earlier run.
+        /// page's thumbnail name (inkCount is 1) and deletes the page cache left by an earlier run;
+        /// the thumbnail folder is emptied and kept, as the PDF and the shares read it.
         /// </summary>
         private void InitTempFileTimer_Tick(object sender, EventArgs e)
         {
@@ -2436,10 +2436,7 @@ namespace JalteLor
                 Directory.Delete(folder, true);
             }
             String inkPath = GlobalConst.MidevelPath + "\\Cache\\SaveInkPic\\";
-            if (Directory.Exists(inkPath))
-            {
-                Directory.Delete(inkPath, true);
-            }
+            ClearTempImg(inkPath);
         }
 
         /// <summary>

@@ -60,8 +60,8 @@ namespace Common
             loginfo.Debug(msg);
         }
 
-        /// <summary>Root folder of the programs' data (caches, saved boards, meetings).</summary>
-        public static string MidevelPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "JalteLor");
+        /// <summary>Root folder of the programs' data (caches, saved boards, meetings); the whiteboard writes its page pictures under it.</summary>
+        public static string MidevelPath = @"C:\Program Files\MidevelLauncher";
         /// <summary>Default folder of saved files.</summary>
         public static string DEFAULT_PATH = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "JalteLor");
         /// <summary>Local picture folder offered by the insert-picture dialog.</summary>
