@@ -508,12 +508,12 @@ namespace JalteLor.ToastXaml
         }
 
         /// <summary>
-        /// Closes on touch-up unless that touch ended a five-finger gesture. The flag is then
-        /// cleared, so the next plain tap closes.
+        /// Closes on a touch-up on the backdrop itself (touches inside the form bubble here too)
+        /// unless that touch ended a five-finger gesture. The flag is then cleared.
         /// </summary>
         private void Grid_TouchUp(object sender, TouchEventArgs e)
         {
-            if (!isFiveFingerOper)
+            if (!isFiveFingerOper && e.OriginalSource == backGrid)
             {
                 CloseWindow();
             }
