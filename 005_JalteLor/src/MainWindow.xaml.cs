@@ -754,9 +754,9 @@ namespace JalteLor
         /// <summary>
         /// With conFilePath set, the file's first line is the type, the second the color and the
         /// third the image path. The third line is read for every type other than color, so such
-        /// files need three lines. Without a file, the type is matched case-sensitively by
-        /// substring against "defaultImage", "customImage" and "color"; no match leaves the page
-        /// unchanged.
+        /// files need three lines. Without a file, the type is the name of the board's
+        /// SelectedBackgroundManage (DEFAULT, CUSTOMIMG or COLOR); no match leaves the page
+        /// unchanged. Either way the page keeps the type, colour and path for its page file.
         /// </summary>
         private void SetBackground(string background, PathGrid pathGrid,string conFilePath="")
         {
@@ -768,31 +768,39 @@ namespace JalteLor
             AppSettingsSection appSection = (AppSettingsSection)cfg.AppSettings;
             if (conFilePath=="")
             {
-                if (background.Contains("defaultImage"))
+                if (background == PathGrid.SelectedBackgroundManage.DEFAULT.ToString())
                 {
                     pathGrid.Background = new ImageBrush(new BitmapImage(new Uri("img/lc_background.png", UriKind.Relative))); //imgPath是相对路径 
                     pathGrid.BackgroundManage = PathGrid.SelectedBackgroundManage.DEFAULT;
+                    pathGrid.currBackgroundType = "defaultImage";
                     
                 }
-                else if (background.Contains("customImage"))
+                else if (background == PathGrid.SelectedBackgroundManage.CUSTOMIMG.ToString())
                 {
                     var bgImagePath = appSection.Settings["BackgroundImagePath"].Value;
                     GlobalConst.SAGER_REC_LOG("当前背景色2：" + bgImagePath, GlobalConst.DebugLevelType.tlINFO);
                     pathGrid.Background = new ImageBrush(new BitmapImage(new Uri(bgImagePath, UriKind.Relative)));
                     pathGrid.BackgroundManage = PathGrid.SelectedBackgroundManage.CUSTOMIMG;
+                    pathGrid.currBackgroundType = "customImage";
+                    pathGrid.currBackImagePath = bgImagePath;
                 }
-                else if (background.Contains("color"))
+                else if (background == PathGrid.SelectedBackgroundManage.COLOR.ToString())
                 {
                     var bgcolorValue = appSection.Settings["BackgroundColor"].Value;
                     GlobalConst.SAGER_REC_LOG("当前背景色3：" + bgcolorValue, GlobalConst.DebugLevelType.tlINFO);
                     brush = (Brush)brushConverter.ConvertFromString(bgcolorValue);
                     pathGrid.Background = brush;
                     pathGrid.BackgroundManage = PathGrid.SelectedBackgroundManage.COLOR;
+                    pathGrid.currBackgroundType = "color";
+                    pathGrid.currBackgroundColor = bgcolorValue;
                 }
             }
             else
             {
                 string[] str = File.ReadAllLines(conFilePath);
+                pathGrid.currBackgroundType = str[0];
+                pathGrid.currBackgroundColor = str[1];
+                pathGrid.currBackImagePath = str[2];
                 if (str[0] == "color")
                 {
                     string bgcolorValue = str[1];
@@ -2732,8 +2740,8 @@ namespace JalteLor
         #region 清空内容
         /// <summary>
         /// Leaves exactly one blank page as page 1, resets inkNames and inkCount, sets the
-        /// background type to COLOR, and deletes the page and thumbnail caches. Errors are only
-        /// logged.
+        /// background type to COLOR, deletes the page cache and empties the thumbnail folder.
+        /// Errors are only logged.
         /// </summary>
         public void ClearAllContent()
         {
@@ -2795,10 +2803,7 @@ namespace JalteLor
                     Directory.Delete(folder, true);
                 }
                 string inkPath = GlobalConst.MidevelPath + "\\Cache\\SaveInkPic\\";
-                if (Directory.Exists(inkPath))
-                {
-                    Directory.Delete(inkPath, true);
-                }
+                ClearTempImg(inkPath);
             }
             catch (Exception e)
             {
