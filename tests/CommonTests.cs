@@ -41,5 +41,24 @@ namespace Tests
             File.Delete(file);
             Directory.Delete(folder, true);
         }
+
+        // The page lists add above with Top/AddTop/TOP and below with Bottom/AddBottom/BOTTOM/NEXT;
+        // the whiteboard's LView_Add tests only UP, so each name must be that one value.
+        [Fact]
+        public void PageAddNamesShareUpAndDown()
+        {
+            foreach (GlobalConst.AddInkCanvasEnum up in new[] { GlobalConst.AddInkCanvasEnum.TOP, GlobalConst.AddInkCanvasEnum.Top, GlobalConst.AddInkCanvasEnum.AddTop })
+                Assert.Equal(GlobalConst.AddInkCanvasEnum.UP, up);
+            foreach (GlobalConst.AddInkCanvasEnum down in new[] { GlobalConst.AddInkCanvasEnum.BOTTOM, GlobalConst.AddInkCanvasEnum.Bottom, GlobalConst.AddInkCanvasEnum.AddBottom, GlobalConst.AddInkCanvasEnum.NEXT })
+                Assert.Equal(GlobalConst.AddInkCanvasEnum.DOWN, down);
+        }
+
+        // The whiteboard writes page pictures to C:\Program Files\MidevelLauncher\Cache\SaveInkPic;
+        // the PDF and the QR and mail shares read them from MidevelPath's Cache\SaveInkPic.
+        [Fact]
+        public void PagePicturesAreReadWhereTheyAreWritten()
+        {
+            Assert.Equal(@"C:\Program Files\MidevelLauncher\Cache\SaveInkPic", GlobalConst.MidevelPath + "\\Cache\\SaveInkPic");
+        }
     }
 }

@@ -14,10 +14,10 @@ namespace Common
             tlINFO, Trace, Normal, Production, info, Info, RELEASE, Error, HIGH, Release_Debug, LOG_LEVEL_INFO, DEUBG, WARN
         }
 
-        /// <summary>Where a new page goes beside the current one.</summary>
+        /// <summary>Where a new page goes beside the current one: the names the page lists use stand for UP (above) or DOWN (below).</summary>
         public enum AddInkCanvasEnum
         {
-            UP, DOWN, TOP, BOTTOM, Top, Bottom, NEXT, AddTop, AddBottom
+            UP, DOWN, TOP = UP, BOTTOM = DOWN, Top = UP, Bottom = DOWN, NEXT = DOWN, AddTop = UP, AddBottom = DOWN
         }
 
         private static readonly ILog loginfo = LogManager.GetLogger("loginfo");
