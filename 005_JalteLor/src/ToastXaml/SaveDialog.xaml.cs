@@ -98,6 +98,7 @@ namespace JalteLor.ToastXaml
                     Directory.CreateDirectory(GlobalConst.DEFAULT_PATH);
                 }
                 addDriverItem("本地", true, GlobalConst.DEFAULT_PATH, "/img/drawable/ic_local_selected.png", true);
+                FilePathTb.Text = GlobalConst.DEFAULT_PATH;
             }
 
             foreach (DriveInfo di in allDrivers)
@@ -243,7 +244,8 @@ namespace JalteLor.ToastXaml
 
         private void Previous_MouseDown(object sender, MouseButtonEventArgs e)
         {
-
+            SavePathView.Visibility = System.Windows.Visibility.Visible;
+            SaveSettingView.Visibility = System.Windows.Visibility.Collapsed;
         }
         private void Previous_TouchDown(object sender, TouchEventArgs e)
         {
@@ -574,7 +576,8 @@ namespace JalteLor.ToastXaml
 
         private void Next_MouseDown(object sender, MouseButtonEventArgs e)
         {
-
+            SavePathView.Visibility = Visibility.Collapsed;
+            SaveSettingView.Visibility = System.Windows.Visibility.Visible;
         }
 
         /// <summary>
@@ -589,7 +592,7 @@ namespace JalteLor.ToastXaml
 
         private void CancelPath_MouseDown(object sender, MouseButtonEventArgs e)
         {
-           
+            Close();
         }
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
