@@ -78,6 +78,9 @@ namespace JalteLor
 
             if (ChangeInkCanvas != null)
             {
+                // The page left is stored as a picture and as hmf first, as the page buttons do.
+                MainWindow.GetInstance().SaveCurrInkAsPic(MainWindow.GetInstance().inkNames[MainWindow.GetInstance().currentGridNum - 1], null);
+                MainWindow.GetInstance().SaveCurrInkAsHmf();
                 ChangeInkCanvas(preview.Tag as PathGrid, false);
             }
         }

@@ -1516,8 +1516,8 @@ namespace JalteLor
         #region 切换某一页文件
 
         /// <summary>
-        /// Hides every preview's add button, switches page, then shows the add button only on the
-        /// current preview.
+        /// Hides every preview's add button, stores the page left as a picture and as hmf,
+        /// switches page, then shows the add button only on the current preview.
         /// </summary>
         public void changePage(PathGrid pathGrid)
         {
@@ -1525,6 +1525,8 @@ namespace JalteLor
             {
                 cp.HiddenAdd();
             }
+            SaveCurrInkAsPic(inkNames[currentGridNum - 1]);
+            SaveCurrInkAsHmf();
             LView_ChangeInkCanvas(pathGrid,false);
             ViewInkCanvas cpp = (ViewInkCanvas)PreviewList_View.leftCanvas.Children[currentGridNum - 1];
             cpp.ShowAdd();
@@ -2062,7 +2064,7 @@ namespace JalteLor
                 // The folder holds a .thmf and a .txt for each cached page. Pages with no file are
                 // found by number, shown one at a time under the shelter image and written with
                 // SaveCurrInkAsHmf.
-                if (fileNames.Length < inkCanvasGrid.Children.Count)
+                if (Directory.GetFiles(folder, "*.thmf").Length < inkCanvasGrid.Children.Count)
                 {
                     //补充文件夹中没有生成的thmf文件
                     List<int> notexts = new List<int>();
@@ -2097,6 +2099,7 @@ namespace JalteLor
                         TempShelter.Visibility = Visibility.Hidden;
                     };
                     timer.Start();
+                    fileNames = Directory.GetFiles(folder);
                 }
 
                 //压缩文件
