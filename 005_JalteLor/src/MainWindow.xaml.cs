@@ -1208,6 +1208,7 @@ namespace JalteLor
                     inkCanvasGrid.Children.Remove(inkCanvas);
                     //添加撤销记录
                     OperationClass.toolDef.AddUndoPage(inkCanvas, "DELETE", page);
+                    WB_Bottom_Tool.currentInkCanvas_enableUndo();
                     AdjustThmfNamesDel(page);
                     if (currentGridNum == page)
                     {
@@ -1343,6 +1344,7 @@ namespace JalteLor
             if (!isOpenHmf)
             {
                 OperationClass.toolDef.AddUndoPage(p, "ADD", currentGridNum);
+                WB_Bottom_Tool.currentInkCanvas_enableUndo();
             }
 
             LView_ChangeInkCanvas(p, isOpenHmf);
@@ -2742,7 +2744,7 @@ namespace JalteLor
 
         #region 清空内容
         /// <summary>
-        /// Leaves exactly one blank page as page 1, resets inkNames and inkCount, sets the
+        /// Leaves exactly one blank page as page 1 with no undo history, resets inkNames and inkCount, sets the
         /// background type to COLOR, deletes the page cache and empties the thumbnail folder.
         /// Errors are only logged.
         /// </summary>
@@ -2751,6 +2753,8 @@ namespace JalteLor
             LogHelper.Info("清空内容");
             try
             {
+                // The removed pages leave the undo and redo history with them.
+                ResetDefaultSetting();
                 inkCanvasGrid.Children.Clear();
                 WB_Bottom_Tool.pageN.Content = "1";
                 WB_Bottom_Tool.pageP.Content = "1";
