@@ -741,7 +741,12 @@ namespace ZalvaLor
                         }
                         else if (s == "myStroke")
                         {
-                            //Do nothing
+                            // Strokes without touch sizes (hard pen, highlighter, emphasis, ruler and
+                            // compass lines) come back with the drawing attributes the ink data kept.
+                            if (collection[i].DrawingAttributes.IsHighlighter)
+                                currentInkCanvas.DrawHighlighterPath(new CustomStorke.HighlighterStroke(collection[i].StylusPoints, collection[i].DrawingAttributes));
+                            else
+                                currentInkCanvas.DrawHardPath(new CustomStorke.HardStroke(collection[i].StylusPoints, collection[i].DrawingAttributes), false);
                         }
                         else if (s == "line")
                         {

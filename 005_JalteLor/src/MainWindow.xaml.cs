@@ -1820,15 +1820,16 @@ namespace JalteLor
                         fs.Close();
                         index++;
                     }
-                    // The page files are moved into WBPageThmfTemp so later per-page saves and
-                    // SaveWhiteBoard work on the opened board's pages, not the previous session's.
+                    // The page files and their background files are moved into WBPageThmfTemp so
+                    // later per-page saves and SaveWhiteBoard work on the opened board's pages, not
+                    // the previous session's.
                     string folderPath = System.Windows.Forms.Application.StartupPath + "\\WBPageThmfTemp";
                     if (Directory.Exists(folderPath))
                     {
                         Directory.Delete(folderPath, true);
                     }
                     Directory.CreateDirectory(folderPath);
-                    foreach (string name in ActualsThmfNames)
+                    foreach (string name in ActualsThmfNames.Concat(ActualsThmfNames.Select(n => Path.ChangeExtension(n, ".txt"))))
                     {
                         if (File.Exists(name))
                         {
