@@ -9,31 +9,39 @@ namespace Tests
 {
     public class JalteLorTests
     {
-        // A board file (.hmf) packs the page's part files behind the "WINWBF" mark; unpacking
-        // gives each back byte for byte, across the 1024-byte copy chunks.
+        // A board file (.hmf) packs each page's file (NN.thmf) and its background file (NN.txt)
+        // behind the "WINWBF" mark; unpacking gives each back byte for byte, across the 1024-byte
+        // copy chunks.
         [Fact]
         public void BoardFilePacksAndUnpacks()
         {
             string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "jl" + Guid.NewGuid().ToString("N"))).FullName;
             try
             {
-                string strokes = Path.Combine(dir, "page1.isf"), conf = Path.Combine(dir, "背景.conf");
-                byte[] data = new byte[2500];
-                new Random(7).NextBytes(data);
-                File.WriteAllBytes(strokes, data);
-                File.WriteAllText(conf, "color\n#FFFFFFFF");
                 ComposeDecompose pack = new ComposeDecompose();
-                pack.AddFile(strokes);
-                pack.AddFile(conf);
+                Random random = new Random(7);
+                byte[][] pages = new byte[3][];
+                for (int n = 1; n <= 3; n++)
+                {
+                    pages[n - 1] = new byte[1500 * n];
+                    random.NextBytes(pages[n - 1]);
+                    File.WriteAllBytes(Path.Combine(dir, "0" + n + ".thmf"), pages[n - 1]);
+                    File.WriteAllText(Path.Combine(dir, "0" + n + ".txt"), "color\n#FF00000" + n + "\n");
+                    pack.AddFile(Path.Combine(dir, "0" + n + ".thmf"));
+                    pack.AddFile(Path.Combine(dir, "0" + n + ".txt"));
+                }
                 string hmf = Path.Combine(dir, "board.hmf");
                 Assert.True(pack.ComposeFiles(hmf));
                 Assert.True(ComposeDecompose.IsWinWhiteBoardFile(hmf));
-                Assert.False(ComposeDecompose.IsWinWhiteBoardFile(strokes));
+                Assert.False(ComposeDecompose.IsWinWhiteBoardFile(Path.Combine(dir, "01.thmf")));
 
                 string outDir = Directory.CreateDirectory(Path.Combine(dir, "out")).FullName;
                 Assert.True(new ComposeDecompose().DecomposeFile(hmf, outDir));
-                Assert.Equal(data, File.ReadAllBytes(Path.Combine(outDir, "page1.isf")));
-                Assert.Equal("color\n#FFFFFFFF", File.ReadAllText(Path.Combine(outDir, "背景.conf")));
+                for (int n = 1; n <= 3; n++)
+                {
+                    Assert.Equal(pages[n - 1], File.ReadAllBytes(Path.Combine(outDir, "0" + n + ".thmf")));
+                    Assert.Equal("color\n#FF00000" + n + "\n", File.ReadAllText(Path.Combine(outDir, "0" + n + ".txt")));
+                }
             }
             finally
             {
