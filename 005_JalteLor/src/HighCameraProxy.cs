@@ -8,7 +8,7 @@ namespace JalteLor
     {
         public const string APP_SIGN = "HighCamera";
         private const string APP_NAME = "GardeFenHSCamera.exe";
-        private const string APP_PATH = "GardeFenHSCamera";
+        private const string APP_PATH = "Camera";
 
         public static bool UsingHighCamera
         {
