@@ -310,7 +310,8 @@ namespace ZalvaLor
             }
             else
             {
-                releaseSelect();
+                // A press on the selection (its delete icon) keeps it; a press elsewhere drops it.
+                releaseSelect(x, y, false);
             }
         }
 
