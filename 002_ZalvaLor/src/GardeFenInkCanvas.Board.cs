@@ -413,8 +413,9 @@ namespace ZalvaLor
 
         /// <summary>
         /// The page lies under the ink, so a finger on one of its stock figures is handed to that
-        /// figure: the figure takes the touch, and its manipulation (the behaviour attached in
-        /// PlaceFigure) starts from that capture. Returns whether a figure took the touch.
+        /// figure: the figure takes the touch and it is added to the figure's manipulation (the
+        /// behaviour attached in PlaceFigure), which moves, turns and sizes the figure, until the
+        /// finger lifts. Returns whether a figure took the touch.
         /// </summary>
         private bool TouchFigure(TouchEventArgs e)
         {
@@ -429,7 +430,16 @@ namespace ZalvaLor
             {
                 return false;
             }
-            figure.CaptureTouch(e.TouchDevice);
+            TouchDevice device = e.TouchDevice;
+            figure.CaptureTouch(device);
+            Manipulation.AddManipulator(figure, device);
+            EventHandler lifted = null;
+            lifted = (s, a) =>
+            {
+                device.Deactivated -= lifted;
+                Manipulation.RemoveManipulator(figure, device);
+            };
+            device.Deactivated += lifted;
             e.Handled = true;
             return true;
         }

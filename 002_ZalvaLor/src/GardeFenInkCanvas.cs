@@ -4051,6 +4051,11 @@ namespace ZalvaLor
                 }
                 touchMovePoint(item);
             }
+            // As the down, a lasso's move stays unhandled, so that it is promoted to a mouse move.
+            if (currOperMode == CurrentOperationMode.SELECT || currOperMode == CurrentOperationMode.SELECT_DELETE)
+            {
+                return;
+            }
             e.Handled = true;
         }
 

@@ -1,7 +1,8 @@
 // Replaces Microsoft.Expression.Interactivity.Input.TranslateZoomRotateBehavior of the Blend SDK
-// (Microsoft.Expression.Interactions.dll): lets touch move, scale and rotate the attached element.
-// The element's RenderTransform becomes a MatrixTransform (origin at the element's top left) that
-// WPF manipulation events update; the callers read that matrix back when the gesture is over.
+// (Microsoft.Expression.Interactions.dll): lets touch move, scale and rotate the attached element, and
+// the left mouse button drag it. The element's RenderTransform becomes a MatrixTransform (origin at the
+// element's top left) that WPF manipulation events and the drag update; the callers read that matrix
+// back when the gesture is over.
 using System;
 using System.Windows;
 using System.Windows.Input;
@@ -35,6 +36,9 @@ namespace Microsoft.Expression.Interactivity.Input
         /// <summary>The gestures that act on the element.</summary>
         public ManipulationModes SupportedGestures { get; set; }
 
+        // Where the mouse was last during a drag, in the parent's coordinates.
+        private Point lastMousePosition;
+
         protected override void OnAttached()
         {
             base.OnAttached();
@@ -48,6 +52,9 @@ namespace Microsoft.Expression.Interactivity.Input
             element.ManipulationStarting += OnManipulationStarting;
             element.ManipulationInertiaStarting += OnManipulationInertiaStarting;
             element.ManipulationDelta += OnManipulationDelta;
+            element.MouseLeftButtonDown += OnMouseLeftButtonDown;
+            element.MouseMove += OnMouseMove;
+            element.MouseLeftButtonUp += OnMouseLeftButtonUp;
         }
 
         protected override void OnDetaching()
@@ -56,6 +63,9 @@ namespace Microsoft.Expression.Interactivity.Input
             element.ManipulationStarting -= OnManipulationStarting;
             element.ManipulationInertiaStarting -= OnManipulationInertiaStarting;
             element.ManipulationDelta -= OnManipulationDelta;
+            element.MouseLeftButtonDown -= OnMouseLeftButtonDown;
+            element.MouseMove -= OnMouseMove;
+            element.MouseLeftButtonUp -= OnMouseLeftButtonUp;
             element.IsManipulationEnabled = false;
             base.OnDetaching();
         }
@@ -131,6 +141,42 @@ namespace Microsoft.Expression.Interactivity.Input
                 matrix = Constrain(element, matrix, layoutOffset);
             }
             transform.Matrix = matrix;
+        }
+
+        private void OnMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            if (AssociatedObject.CaptureMouse())
+            {
+                lastMousePosition = e.GetPosition(Container);
+                e.Handled = true;
+            }
+        }
+
+        // A drag only moves the element, along the axes the gestures allow.
+        private void OnMouseMove(object sender, MouseEventArgs e)
+        {
+            FrameworkElement element = AssociatedObject;
+            if (!element.IsMouseCaptured)
+            {
+                return;
+            }
+            Point position = e.GetPosition(Container);
+            Vector delta = position - lastMousePosition;
+            lastMousePosition = position;
+            MatrixTransform transform = (MatrixTransform)element.RenderTransform;
+            Matrix matrix = transform.Matrix;
+            matrix.Translate((SupportedGestures & ManipulationModes.TranslateX) != 0 ? delta.X : 0,
+                (SupportedGestures & ManipulationModes.TranslateY) != 0 ? delta.Y : 0);
+            if (ConstrainToParentBounds)
+            {
+                matrix = Constrain(element, matrix, VisualTreeHelper.GetOffset(element));
+            }
+            transform.Matrix = matrix;
+        }
+
+        private void OnMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            AssociatedObject.ReleaseMouseCapture();
         }
 
         // Shifts the matrix so that the element's transformed bounds stay inside its parent;
