@@ -779,7 +779,7 @@ namespace JalteLor
                 {
                     var bgImagePath = appSection.Settings["BackgroundImagePath"].Value;
                     GlobalConst.SAGER_REC_LOG("当前背景色2：" + bgImagePath, GlobalConst.DebugLevelType.tlINFO);
-                    pathGrid.Background = new ImageBrush(new BitmapImage(new Uri(bgImagePath, UriKind.Relative)));
+                    pathGrid.Background = new ImageBrush(FileUtils.getThumbnailImg(System.Windows.Forms.Application.StartupPath + "\\" + bgImagePath));
                     pathGrid.BackgroundManage = PathGrid.SelectedBackgroundManage.CUSTOMIMG;
                     pathGrid.currBackgroundType = "customImage";
                     pathGrid.currBackImagePath = bgImagePath;
@@ -813,7 +813,7 @@ namespace JalteLor
                 {
                     var bgImagePath = str[2];
                     GlobalConst.SAGER_REC_LOG("当前背景色5：" + bgImagePath, GlobalConst.DebugLevelType.tlINFO);
-                    pathGrid.Background = new ImageBrush(new BitmapImage(new Uri(bgImagePath, UriKind.Relative)));
+                    pathGrid.Background = new ImageBrush(FileUtils.getThumbnailImg(System.Windows.Forms.Application.StartupPath + "\\" + bgImagePath));
                     pathGrid.BackgroundManage = PathGrid.SelectedBackgroundManage.CUSTOMIMG;
                 }
                 else
@@ -2847,7 +2847,7 @@ namespace JalteLor
                 {
                     if (mainInkCanvas.currPathGrid.BackgroundManage == PathGrid.SelectedBackgroundManage.CUSTOMIMG)
                     {
-                        mainInkCanvas.currPathGrid.Background = new ImageBrush(new BitmapImage(new Uri(currBackgroundImagePath, UriKind.Relative)));
+                        mainInkCanvas.currPathGrid.Background = new ImageBrush(FileUtils.getThumbnailImg(System.Windows.Forms.Application.StartupPath + "\\" + currBackgroundImagePath));
                         currBackground = PathGrid.SelectedBackgroundManage.CUSTOMIMG;
                     }
                     else if (mainInkCanvas.currPathGrid.BackgroundManage == PathGrid.SelectedBackgroundManage.COLOR)

@@ -349,6 +349,11 @@ namespace JalteLor.ToastXaml
             SaveBtnDown();
         }
 
+        private void Save_TouchUp(object sender, TouchEventArgs e)
+        {
+            Save_MouseDown(sender, null);
+        }
+
         private void SaveBtnDown()
         {
             sb = Rotate();
