@@ -30,6 +30,8 @@ namespace Album.customXaml
                 item.Height = 151.8;
                 item.Margin = new Thickness(2.55);
                 item.lableButtom.Text = item.fileInfo.Name;
+                // White on the dark window, as the time line draws the album names.
+                item.lableButtom.Foreground = System.Windows.Media.Brushes.White;
                 panel.Children.Add(item);
             }
 

@@ -530,6 +530,11 @@ namespace Album.customXaml
                             this.onResult(NetWorkError, false);
                             return;
                         }
+                        finally
+                        {
+                            // Each attachment holds its file open until the message is released.
+                            msg.Dispose();
+                        }
                     };
                     sendTimer.Start();
 
