@@ -173,13 +173,13 @@ namespace JalteLor.ToastXaml
             }
             else
             {
-                bool isMatch = System.Text.RegularExpressions.Regex.IsMatch(to, @"^([a-zA-Z0-9_\.\-])+\@(([a-zA-Z0-9\-])+\.)+([a-zA-Z0-9]{2,5})+$");
+                bool isMatch = Array.TrueForAll(to.Split(';', ','), a => System.Text.RegularExpressions.Regex.IsMatch(a, @"^([a-zA-Z0-9_\.\-])+\@(([a-zA-Z0-9\-])+\.)+([a-zA-Z0-9]{2,5})+$"));
                 if (!isMatch)
                 {
                     MyNotification.getInstence().showErrorMessage("收件人填写有误，请检查邮箱格式并用\",\"分割.", this);
                     return;
                 }
-                string[] addresses = to.Split(';');
+                string[] addresses = to.Split(';', ',');
 
                 //检查收件人地址
                 foreach (string s in addresses)
