@@ -100,6 +100,7 @@ namespace JalteLor.ToastXaml
             {
                 this.Visibility = Visibility.Collapsed;
                 if(myNot!=null) myNot = null;
+                this.Close();
 
             }));
         }
