@@ -126,6 +126,10 @@ namespace JalteLor.ToastXaml
                 }
                 catch
                 {
+                    this.Dispatcher.Invoke(new Action(delegate()
+                    {
+                        this.shareByIp(flog, date, Archive);
+                    }));
                 }
 
             });
@@ -176,6 +180,10 @@ namespace JalteLor.ToastXaml
                 }
                 catch
                 {
+                    this.Dispatcher.Invoke(new Action(delegate()
+                    {
+                        this.onFail();
+                    }));
                 }
 
             });
@@ -237,6 +245,10 @@ namespace JalteLor.ToastXaml
                 }
                 catch
                 {
+                    this.Dispatcher.Invoke(new Action(delegate()
+                    {
+                        this.onFailLocalNetWork();
+                    }));
                 }
 
             });
