@@ -23,6 +23,7 @@ namespace JalteLor.ToastXaml
         /// Static, so one stop flag is shared by every instance and every recursion level.
         /// </summary>
         private static bool isStop = false;
+        private volatile bool stopRequested = false;
         private Thread thread;
         private static SearchTypeFile staticInstance = null;
         public SearchTypeFile()
@@ -97,7 +98,7 @@ namespace JalteLor.ToastXaml
                 FileInfo[] files = dis.GetFiles();//获取文件(可以使用SearchOption.AllDirectories到全部文件夹里去找)
                 foreach (var item in files)
                 {
-                    if (isStop == true)
+                    if (isStop == true || stopRequested)
                         break;
                     // Extension includes the dot and is lowercased, so type entries must look like
                     // ".png". The keyword match is case-sensitive.
@@ -118,7 +119,7 @@ namespace JalteLor.ToastXaml
                 DirectoryInfo[] dirs = dis.GetDirectories();
                 foreach (var item in dirs)
                 {
-                    if (isStop == true)
+                    if (isStop == true || stopRequested)
                         break;
                     AddDirFiles(list, item.FullName, type, keyWord);
                 }
@@ -131,6 +132,7 @@ namespace JalteLor.ToastXaml
         public void closeWindow()
         {
             isStop = true;
+            stopRequested = true;
             if (thread != null)
             {
                 try
