@@ -36,6 +36,7 @@ namespace JalteLor
         private insertImg cm;
         private new String changeText = "";
         private JalteLor.ToastXaml.SearchTypeFile stf = null;
+        private string scanKeyWord = "";
         private System.Threading.Timer timer=null;
 
 
@@ -160,7 +161,6 @@ namespace JalteLor
                 pt.setChecked(true);
                 pt.setFilePath(Common.GlobalConst.localPath);
                 stackPanelTab.Children.Add(pt);
-            this.Pt_selectClick(null,pt);
             bool isContains = false;
             // A null value marks a path as not yet scanned; existing entries and their cached
             // lists are left untouched.
@@ -175,6 +175,7 @@ namespace JalteLor
             {
                 dic.Add(Common.GlobalConst.localPath, null);
             }
+            this.Pt_selectClick(null,pt);
             bool isAdd = false;
                 foreach (DriveInfo dri in DriveInfos)
             {
@@ -272,6 +273,7 @@ namespace JalteLor
                     currentAllFile = new List<FileInfo>(dic[filePath]);
                 }
 
+                page = 1;
                 //搜索结果大于等于PAGE_SIZE的区域
                 List<FileInfo> arrayList = new List<FileInfo>();
                 // Only the first PAGE_SIZE thumbnails are built here; scrList_ScrollChanged
@@ -347,7 +349,8 @@ namespace JalteLor
                 currentAllFile.Clear();
                 // The scan fills currentAllFile in place and raises allFinish with the scanned
                 // path when done.
-                stf.getFiles(currentAllFile, filePath, imgType, keyWord);
+                scanKeyWord = keyWord;
+                stf.getFiles(currentAllFile, filePath, imgType, "");
             }
         }
 
@@ -388,13 +391,16 @@ namespace JalteLor
                         dic[dir] = currentAllFile;
                         // Re-entering wrapPanelUpdate with the now cached path renders the first
                         // page from the cache.
-                        wrapPanelUpdate(dir, "");
+                        wrapPanelUpdate(dir, scanKeyWord);
                     }
                     else
                     {
                         ToastXaml.MyNotification.getInstence().showMessage("搜索结果为空", this);
                     }
-                    stf.closeWindow();
+                    if (null != stf)
+                    {
+                        stf.closeWindow();
+                    }
                 };
                 timer.IsEnabled = true;
             }
@@ -589,6 +595,7 @@ namespace JalteLor
             if (imgCount + curSelectCount > 10)
             {
                 ToastXaml.MyNotification.getInstence().showMessage("每页白板最多只能插入10张图片", false, this);
+                curSelectCount--;
             }
             else
             {
