@@ -189,9 +189,16 @@ namespace ZalvaLor
             }
             // Each spare ages one tick. The callback returns true once a spare has gone more than
             // 4 ticks without a fresh report.
+            List<KeyValuePair<int, EraseHiTouchPoint>> spares = new List<KeyValuePair<int, EraseHiTouchPoint>>();
+            SpareTouchList.Foreach((key, etp) => spares.Add(new KeyValuePair<int, EraseHiTouchPoint>(key, etp)));
+            foreach (var kv in spares)
+            {
+                EraseHiTouchPoint aged = kv.Value;
+                aged.countTime += 1;
+                SpareTouchList.AddOrEdit(kv.Key, aged);
+            }
             SpareTouchList.ForeachByRemove((key, etp) =>
             {
-                etp.countTime += 1;
                 if (etp.countTime > 4)
                 {
                     return true;
