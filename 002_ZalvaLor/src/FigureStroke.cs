@@ -140,9 +140,10 @@ namespace ZalvaLor
         /// <param name="drawingAttributes"></param>
         protected override void DrawCore(DrawingContext drawingContext, DrawingAttributes drawingAttributes)
         {
-            // The pen is built on the first draw only. Later changes to the color or width in
-            // drawingAttributes do not reach it.
-            if (pen == null)
+            // The pen is built on the first draw and rebuilt when the color or width in
+            // drawingAttributes changes.
+            SolidColorBrush penBrush = pen == null ? null : pen.Brush as SolidColorBrush;
+            if (pen == null || pen.Thickness != drawingAttributes.Width || penBrush == null || penBrush.Color != drawingAttributes.Color)
             {
                 pen = new System.Windows.Media.Pen
                 { 
