@@ -3017,21 +3017,27 @@ namespace ZalvaLor
         private void eraserPointImplEx()
         {
 
-            currEraserDevDictCopyEx.Foreach((etc) =>
+            UIUtil.OnDispatcher(this, () =>
             {
-                if (!etc.isActive)
+                currEraserDevDictCopyEx.Foreach((etc) =>
                 {
-                    Children.RemoveIfExist(etc.EraseImage);
-                    return true;
-                }
-                return false;
+                    if (!etc.isActive)
+                    {
+                        Children.RemoveIfExist(etc.EraseImage);
+                        return true;
+                    }
+                    return false;
+                });
             });
             //当橡皮擦列表为空的时候直接退出使能绘制橡皮擦的操作
             if (EraseDeviceCount < 1)
             {
                 return;
             }
-            eraserPointImplByDispatcherEx();
+            UIUtil.OnDispatcher(() =>
+            {
+                eraserPointImplByDispatcherEx();
+            });
         }
         /// <summary>
         /// Points are copied out and the eraser's lists cleared before erasing, so points added
