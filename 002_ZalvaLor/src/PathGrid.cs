@@ -292,6 +292,7 @@ namespace ZalvaLor
                         this.Children.Remove(this.paths[path.Name]);
                     }
                     this.paths.Remove(path.Name);
+                    i--;
                 }
             }
             #endregion
@@ -344,6 +345,7 @@ namespace ZalvaLor
                         Children.Remove(this.paths[path.Name]);
                     });
                     this.paths.Remove(name);
+                    p--;
                 }
             }
 
