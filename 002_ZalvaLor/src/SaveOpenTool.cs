@@ -14,15 +14,17 @@ namespace ZalvaLor
     public partial class SaveOpenTool
     {
         /// <summary>
-        /// Writes the UTF-16 text with no length prefix. ReadBackGround reads a fixed 80-byte block
-        /// (40 chars) and cuts it at the first NUL, so what follows in the file must line up with
-        /// that block.
+        /// Writes the UTF-16 text NUL-padded into an 80-byte block. ReadBackGround reads a fixed
+        /// 80-byte block (40 chars) and cuts it at the first NUL, so what follows in the file must
+        /// line up with that block.
         /// </summary>
         public static void SaveBackGround(FileStream fs, PathGrid pathGrid)
         {
             string BackGround = pathGrid.BackgroundManage.ToString();
             byte[] bytes = Encoding.Unicode.GetBytes(BackGround);
-            fs.Write(bytes, 0, bytes.Length);
+            byte[] block = new byte[80];
+            Array.Copy(bytes, block, Math.Min(bytes.Length, 80));
+            fs.Write(block, 0, 80);
         }
 
         /// <summary>
