@@ -2,6 +2,7 @@ namespace ZalvaLor
 {
     using ZalvaLor.Util;
     using System.Collections.Generic;
+    using System.Globalization;
     using System.Windows;
     using System.Windows.Input;
     using System.Windows.Media;
@@ -42,10 +43,10 @@ namespace ZalvaLor
         public SelectPathStroke(StylusPointCollection spc)
             : base(spc)
         {
-            // The format strings use the current culture. Ratio 5 and Thickness 3 give "15" and
-            // "7.5", and a culture with a comma decimal separator would not parse as path markup.
-            string headGeometryString = string.Format(HeadGeometryString, Thickness * Ratio, (Thickness * Ratio) / 2);
-            string endGeometryString = string.Format(EndGeometryString, Thickness * Ratio, (Thickness * Ratio) / 2);
+            // The format strings use the invariant culture. Ratio 5 and Thickness 3 give "15" and
+            // "7.5", since a culture with a comma decimal separator would not parse as path markup.
+            string headGeometryString = string.Format(CultureInfo.InvariantCulture, HeadGeometryString, Thickness * Ratio, (Thickness * Ratio) / 2);
+            string endGeometryString = string.Format(CultureInfo.InvariantCulture, EndGeometryString, Thickness * Ratio, (Thickness * Ratio) / 2);
             this.headGeometry = Geometry.Parse(headGeometryString);
             this.endGeometry = Geometry.Parse(endGeometryString);
 
