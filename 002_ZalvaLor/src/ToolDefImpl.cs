@@ -336,8 +336,8 @@ namespace ZalvaLor
                     newT.Matrix = matrix2;
                     
                     m.Img.RenderTransform = newT;
-                    // The centre is mapped through the combined transform, not just the new scale.
-                    m.Center = matrix2.Transform(m.Center);
+                    // The centre is mapped through the new scale only, as it already holds the current position.
+                    m.Center = matrix.Transform(m.Center);
                 }
             }
             else
