@@ -356,7 +356,7 @@ namespace ZalvaLor
                     MatrixTransform matrix = new MatrixTransform();
                     matrix.Matrix = renderMatrix;
                     img.Img.RenderTransform = matrix;
-                    img.Center = renderMatrix.Transform(img.Center);
+                    img.Center = affinetransorm.Transform(img.Center);
                 }
             }
             else
