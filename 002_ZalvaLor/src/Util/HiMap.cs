@@ -28,7 +28,7 @@ namespace ZalvaLor.Util
 
         public void Add(K k, T t)
         {
-            // The unlocked check skips the lock in the common case; it is repeated under the lock
+            // The first check returns early in the common case; it is repeated under the lock
             // so that a concurrent Add cannot insert a duplicate key.
             if (Exist(k))
             {
@@ -47,7 +47,10 @@ namespace ZalvaLor.Util
 
         public bool Exist(K k)
         {
-            return map.ContainsKey(k);
+            lock (mutex)
+            {
+                return map.ContainsKey(k);
+            }
         }
 
         /// <summary>
@@ -56,9 +59,13 @@ namespace ZalvaLor.Util
         /// </summary>
         public T GetValue(K k)
         {
-            if(Exist(k))
+            lock (mutex)
             {
-                return map[k];
+                T found;
+                if (map.TryGetValue(k, out found))
+                {
+                    return found;
+                }
             }
 
             if (null == creator)
