@@ -40,6 +40,10 @@ namespace ZalvaLor.Util
             {
                 return colorIndexMap.GetValue(color);
             }
+            for (int fixedKey = 48; fixedKey <= 51; fixedKey++)
+            {
+                colorMap.GetValue(fixedKey);
+            }
             // Linear search by value; the first matching index wins when two indexes share a
             // colour.
             foreach(int key in colorMap.Map.Keys)
