@@ -70,6 +70,7 @@ namespace ZalvaLor
                 }
             }
             angle = Math.Abs(max_angle - min_angle);
+            if (angle > 180) angle = 360 - angle;
             // A pan also needs the slowest finger to have moved more than 1 unit, so a resting
             // finger cannot anchor a pan.
             if (lastZoomMoveDevDict.Count >= 2 && MinOffsetDist > 1)   
@@ -336,6 +337,7 @@ namespace ZalvaLor
                 }
             }
             double angle = Math.Abs(max_angle - min_angle);
+            if (angle > 180) angle = 360 - angle;
             // A lower movement threshold, 0.2, than in GetZoomMoveMode.
             if (lastZoomMoveDevDict.Count >= 2 && MinOffsetDist > 0.2)   
             {
