@@ -651,6 +651,8 @@ namespace HiImageViewer
                     if (receiveString == null || receiveString.Trim().Length == 0) continue;
                     Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
                     {
+                      try
+                      {
                         string[] crs = receiveString.Split('*');
 
                         string[] tempArr = crs[5].Split('$');
@@ -699,6 +701,7 @@ namespace HiImageViewer
                                     {
                                         LogHelper.WriteLog($"ReceiveData文件不存在");
                                         imageMain = new BitmapImage(new Uri(defaultImgPath, UriKind.RelativeOrAbsolute));
+                                        imageMain.Freeze();
                                     }
 
                                     this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
@@ -747,7 +750,11 @@ namespace HiImageViewer
                             Activate();
                         };
                         timer.IsEnabled = true;
-
+                      }
+                      catch (Exception ex)
+                      {
+                        Console.WriteLine(ex.Message);
+                      }
 
                     }));
                 }
@@ -887,8 +894,11 @@ namespace HiImageViewer
                                 catch (Exception)
                                 {
                                     LogHelper.WriteLog($"scrList_ScrollChanged文件不存在{imgControl.getImgSource()}");
-                                    imgControl.setImgSource(defaultImgPath);
-                                    imgControl.setBitmapImage(new BitmapImage(new Uri(defaultImgPath, UriKind.RelativeOrAbsolute)));
+                                    this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
+                                    {
+                                        imgControl.setImgSource(defaultImgPath);
+                                        imgControl.setBitmapImage(new BitmapImage(new Uri(defaultImgPath, UriKind.RelativeOrAbsolute)));
+                                    }));
                                 }
                             }
 
