@@ -324,6 +324,7 @@ namespace Album.common
             using (MemoryStream ms = new MemoryStream())
             {
                 bitmap.Save(ms, System.Drawing.Imaging.ImageFormat.Bmp);
+                ms.Position = 0;
                 ImageSource.BeginInit();
                 ImageSource.StreamSource = ms;
                 ImageSource.CacheOption = BitmapCacheOption.OnLoad;
@@ -343,6 +344,7 @@ namespace Album.common
                 using (MemoryStream ms = new MemoryStream())
                 {
                     ms.Write(BinaryBitmap, 0, BinaryBitmap.Length);
+                    ms.Position = 0;
                     ImageSource.BeginInit();
                     ImageSource.StreamSource = ms;
                     ImageSource.CacheOption = BitmapCacheOption.OnLoad;
@@ -530,7 +532,8 @@ namespace Album.common
                 BitmapEncoder enc = new BmpBitmapEncoder();
                 enc.Frames.Add(BitmapFrame.Create(bitmapsource));
                 enc.Save(outStream);
-                bitmap = new System.Drawing.Bitmap(outStream);
+                using (System.Drawing.Bitmap source = new System.Drawing.Bitmap(outStream))
+                    bitmap = new System.Drawing.Bitmap(source);
             }
             return bitmap;
         }
@@ -538,7 +541,9 @@ namespace Album.common
         {
             byte[] _data = data;
             MemoryStream ms = new MemoryStream(_data);
-            System.Drawing.Bitmap img = (System.Drawing.Bitmap)System.Drawing.Image.FromStream(ms);
+            System.Drawing.Bitmap img;
+            using (System.Drawing.Image src = System.Drawing.Image.FromStream(ms))
+                img = new System.Drawing.Bitmap(src);
             ms.Close();
             return img;
         }
@@ -632,7 +637,7 @@ namespace Album.common
                 fileMap.ExeConfigFilename = System.Windows.Forms.Application.StartupPath + "\\QuareFen.exe.config";
                 System.Configuration.Configuration config = ConfigurationManager.OpenMappedExeConfiguration(fileMap, ConfigurationUserLevel.None);
                 AppSettingsSection appSection = (AppSettingsSection)config.AppSettings;
-                String CameraName = appSection.Settings["DefaultCameraName"].Value;
+                String CameraName = appSection.Settings[Key].Value;
                 return CameraName;
             }
             catch
