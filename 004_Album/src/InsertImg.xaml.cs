@@ -185,6 +185,8 @@ namespace Album
                         if (GlobalConst.imgType.Contains(ext))
                         {
                             BitmapImage bmp = new BitmapImage();
+                            try
+                            {
                             bmp.BeginInit();
                             // Decoding from a MemoryStream copy means the bitmap never keeps a
                             // handle on the source file.
@@ -198,6 +200,11 @@ namespace Album
                             bmp.Freeze();
                             ic.Bmp = bmp;
                             ic.image.Source = bmp;
+                            }
+                            catch (Exception)
+                            {
+                                continue;
+                            }
                         }
                         else if (GlobalConst.videoType.Contains(ext))
                         {
@@ -284,7 +291,8 @@ namespace Album
         /// </summary>
         private void insert(object sender, RoutedEventArgs e)
         {
-            if (CheckStoreSpace(selectImgs, GlobalConst.DEFAULT_PATH))
+            if (CheckStoreSpace(selectImgs, (layoutType == Album.customEnum.LayoutType.ALBUM_MEDIA_HANGER
+                    || layoutType == Album.customEnum.LayoutType.ALBUM_MEDIA_WATERFALL) ? selectPath : GlobalConst.DEFAULT_PATH))
             {
                 loadShowView.Visibility = Visibility.Visible;
                 InnerGird.Visibility = Visibility.Hidden;
@@ -380,8 +388,8 @@ namespace Album
                     DirectoryInfo d = new DirectoryInfo(v);
                     foreach (FileInfo f in d.GetFiles())
                     {
-                        if (GlobalConst.imgType.Contains(f.Extension)
-                            || GlobalConst.videoType.Contains(f.Extension))
+                        if (GlobalConst.imgType.Contains(f.Extension.ToLower())
+                            || GlobalConst.videoType.Contains(f.Extension.ToLower()))
                         {
                             fileSize += f.Length;
                         }
