@@ -169,10 +169,10 @@ namespace Album
                     Boolean isChildDir = false;
                     foreach (string tempFilePath in tempCopyFilepath)
                     {
-                        // A target folder whose path starts with any source path is refused before
+                        // A target folder that is a source path or lies under one is refused before
                         // any copy starts. This keeps a folder from being pasted into itself or
                         // into one of its own subfolders.
-                        if (currentFile.Trim().StartsWith(tempFilePath))
+                        if (currentFile.Trim() == tempFilePath || currentFile.Trim().StartsWith(tempFilePath.TrimEnd(System.IO.Path.DirectorySeparatorChar) + System.IO.Path.DirectorySeparatorChar))
                         {
                             isChildDir = true;
                         }
