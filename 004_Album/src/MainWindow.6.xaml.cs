@@ -199,10 +199,10 @@ namespace Album
                 List<MyItem> at = FileUtils.MyItemgetRes(GlobalConst.DEFAULT_PATH, f);
                 for (int i = 0; i < at.Count; i++)
                 {
-                    // This sets fileType to the list type (FILE_ALL_IMAGE or FILE_ALL_MEDIA),
-                    // never to FILE_MEDIA, so a double click on these items takes the whole-list
-                    // branch of file_click.
-                    at[i].fileType = f;
+                    // This sets fileType to FILE_MEDIA in video mode and to the list type
+                    // (FILE_ALL_IMAGE) otherwise, so only a double click on an image takes the
+                    // whole-list branch of file_click.
+                    at[i].fileType = f == FileType.FILE_ALL_MEDIA ? FileType.FILE_MEDIA : f;
                     at[i].ItemOwner_List = at;//  ItemOwner_List是父层容器的集合 
                     at[i].itemClick += new MyItem.ITEMCLICK(this.file_click);
                 }
@@ -240,7 +240,7 @@ namespace Album
                 List<MyItem> resList = FileUtils.MyItemgetRes(GlobalConst.DEFAULT_PATH, t);
                 for (int i = 0; i < resList.Count; i++)
                 {
-                    resList[i].fileType = t;
+                    resList[i].fileType = t == FileType.FILE_ALL_MEDIA ? FileType.FILE_MEDIA : t;
                     resList[i].ItemOwner_List = resList;
                     resList[i].itemClick += new MyItem.ITEMCLICK(this.file_click);
                 }
