@@ -111,7 +111,8 @@ namespace Album.customXaml
         public void addNewAlbum(MyItem MyItem)
         {
             //Delete the last line
-            panel.Children.RemoveRange(panel.Children.Count - 2, 2);
+            if (myRes.Count > 0)
+                panel.Children.RemoveRange(panel.Children.Count - 2, 2);
             MyItem.Width = 166.4;
             MyItem.Height = 120;
             // Added before setLoc so myRes.Count equals the new index and setLoc treats this item
