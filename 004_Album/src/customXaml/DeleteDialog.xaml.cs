@@ -46,13 +46,14 @@ namespace Album.customXaml
                            if (tempDeleteFilepath.Count > 1)
                            {
                               deleteList(tempDeleteFilepath);
+                              List<PanelItem> deleted = tempDeleteFilepath.Where(p => !File.Exists(p.getFilePath()) && !Directory.Exists(p.getFilePath())).ToList();
                               // Close and deleteFinish touch the window, so they run on its UI
                               // thread. Send priority puts them ahead of other queued work, and
                               // Invoke blocks this thread until they finish.
                               Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Send, (Action)delegate
                               {
                                  Close();
-                                 deleteFinish(tempDeleteFilepath);
+                                 deleteFinish(deleted);
                               });
                            }
                            else
@@ -62,7 +63,10 @@ namespace Album.customXaml
                               if (!File.Exists(source)
                               && !Directory.Exists(source))
                               {
-                                 errorBack("源文件不存在");
+                                 Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Send, (Action)delegate
+                                 {
+                                    errorBack("源文件不存在");
+                                 });
                                  return;
                               }
                               try
@@ -139,7 +143,10 @@ namespace Album.customXaml
          }
          catch
          {
-            errorBack("删除失败");
+            Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Send, (Action)delegate
+            {
+               errorBack("删除失败");
+            });
          }
 
 
