@@ -79,6 +79,7 @@ namespace Album.customXaml
                 }
                 this.panel.Children.Add(panelTitle);
             }
+            start = myRes.Count;
 
             // The first item decides which loader runs for the whole list. An empty list skips the
             // check and goes to LoadThumbnails with nothing to load.
@@ -126,7 +127,10 @@ namespace Album.customXaml
                     }
                 }
 
-                List_Threads.Add(CommonMethods.LoadThumbnails(this, Thumbs));
+                if (myRes.Count > 0 && (myRes[0].fileType == customEnum.FileType.FILE_MEDIA || myRes[0].fileType == customEnum.FileType.FILE_ALL_MEDIA))
+                    List_Threads.Add(CommonMethods.LoadVideoThumbnails(this, Thumbs));
+                else
+                    List_Threads.Add(CommonMethods.LoadThumbnails(this, Thumbs));
             }
         }
 
