@@ -40,6 +40,7 @@ namespace Album.customXaml
                 item.lableButtom.Visibility = Visibility.Hidden;
                 panel.Children.Add(item);
             }
+            start = myRes.Count;
 
             // The first item decides which loader runs for the whole list. An empty list goes to
             // LoadThumbnails with nothing to load.
