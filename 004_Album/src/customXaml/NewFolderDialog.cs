@@ -141,7 +141,7 @@ namespace Album.customXaml
                 this.Dispatcher.Invoke(DispatcherPriority.Input, (Action)(() => { errorBack("相册名过长"); }));
                 return;
             }            
-            if (!Directory.Exists(tempFile))
+            if (!Directory.Exists(tempFile) && !changeFlg)
             {
                 //创建文件夹。
                 try
@@ -224,13 +224,13 @@ namespace Album.customXaml
                     this.textBox.Text = this.textBox.Text.Substring(0, index-1) + this.textBox.Text.Substring(index, this.textBox.Text.Length - index);
                     return;
                 }
-                String lastChar = textBox.Text.Substring(index-1,1);
                 // 如果输入新值后含有禁止字符，提示用户。
-                if (special.Contains(lastChar))
+                if (this.textBox.Text.IndexOfAny(special.ToCharArray()) >= 0)
                 {
                     errorBack("不能包含("+special+")");
-                    this.textBox.Text = this.textBox.Text.Substring(0, index-1) + this.textBox.Text.Substring(index, this.textBox.Text.Length - index);
-                    textBox.Select(index -1, 0);
+                    int caret = this.textBox.Text.Substring(0, index).Count(c => special.IndexOf(c) < 0);
+                    this.textBox.Text = new String(this.textBox.Text.Where(c => special.IndexOf(c) < 0).ToArray());
+                    textBox.Select(caret, 0);
                 }
                 else
                 {
