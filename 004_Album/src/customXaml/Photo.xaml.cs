@@ -500,6 +500,10 @@ namespace Album.customXaml
 
                 // An empty FriendlyName falls back to the DirectShow name.
                 var UV_Dev = GetCamDev(DeviceInstancePath[i], USBOpertaion.NONE);
+                if (UV_Dev == null)
+                {
+                    continue;
+                }
                 if (UV_Dev.DeviceName == "")
                 {
                     UV_Dev.DeviceName = dev.Name;
@@ -526,12 +530,12 @@ namespace Album.customXaml
                         break;
                     }
                 }
-                // Each Add raises AddInform, which creates the radio and may start the camera.
-                foreach (var UDD in LUD)
-                {
-                    USBDeviceList.Add(UDD);
+            }
+            // Each Add raises AddInform, which creates the radio and may start the camera.
+            foreach (var UDD in LUD)
+            {
+                USBDeviceList.Add(UDD);
 
-                }
             }
 
         }
@@ -932,13 +936,14 @@ namespace Album.customXaml
                     {
                         // IDs are rebuilt in GetAllCamDev's form so the radio's Tag can match.
                         // Both sides are uppercased for the comparison.
-                        var RegKeyPath = DevicePathToRegisterKey(dev.DevicePath);
+                        var RegKeyPath = dev.DevicePath.Split('#').Length > 2 ? DevicePathToRegisterKey(dev.DevicePath) : "";
                         var HIDvideo = GetCamDev(RegKeyPath, USBOpertaion.NONE);
-                        if (HIDvideo.DeviceName == "")
+                        if (HIDvideo != null && HIDvideo.DeviceName == "")
                         {
                             HIDvideo.DeviceName = dev.Name;
                         }
-                        HIDvideo.DeviceID = HIDvideo.DeviceName + ":" + dev.DevicePath.Replace("#", "#22").Split(':').Last();
+                        if (HIDvideo != null)
+                            HIDvideo.DeviceID = HIDvideo.DeviceName + ":" + dev.DevicePath.Replace("#", "#22").Split(':').Last();
                         USB_VideoDevices.Add(HIDvideo);
                         i++;
                     }
@@ -1434,10 +1439,10 @@ namespace Album.customXaml
                     if (Cmode == CameraMode.PhotoMode)
                     {
                         #region 拍照模式
-                        // The name is the first five characters of a new GUID, for example
-                        // "3f2a9.jpg".
-                        var SavePhotoPath = MainWindow.saveFilePath + "\\" + Guid.NewGuid().ToString().Substring(0, 5) + ".jpg";
-                        SavePicture(captureDevice, SavePhotoPath, GlobalConst.isMirrorMode, ScreenMode.Crop);
+                        // The name is a whole new GUID in "N" format, so names do not
+                        // repeat.
+                        var SavePhotoPath = MainWindow.saveFilePath + "\\" + Guid.NewGuid().ToString("N") + ".jpg";
+                        SavePicture(captureDevice, SavePhotoPath, GlobalConst.isMirrorMode, CurrenScreenMode);
                         // The saved JPEG is read back, mirrored left to right, saved under a new
                         // name, and the unmirrored file is deleted.
                         if (GlobalConst.isMirrorMode)
@@ -1460,7 +1465,7 @@ namespace Album.customXaml
                             BitmapMirror(BitMap, BitMap.Width, BitMap.Height, 0);
                             var newImage = BitmapToBitmapImage(BitMap);
                             var oldpath = SavePhotoPath;
-                            SavePhotoPath = MainWindow.saveFilePath + "\\" + Guid.NewGuid().ToString().Substring(0, 5) + ".jpg";
+                            SavePhotoPath = MainWindow.saveFilePath + "\\" + Guid.NewGuid().ToString("N") + ".jpg";
                             BitMap.Save(SavePhotoPath);
 
                             try
