@@ -72,6 +72,8 @@ namespace Album.customXaml
                 {
 
                     startCopyFile(sourcepath, destpath, true);
+                    if (isIntter)
+                        return;
                     if (type == MoveType.FILE_CUT)
                     {
                         FileSystem.DeleteFile(sourcepath);
@@ -121,7 +123,7 @@ namespace Album.customXaml
                     else
                     {
                         creatDirectoryAndCopyFile(neadCopyFileList, neadCopyDirectoryList);
-                        if (type == MoveType.FILE_CUT)
+                        if (type == MoveType.FILE_CUT && !isIntter)
                         {
                             // Files were already deleted one by one after copying, so this removes
                             // the emptied source tree.
@@ -158,6 +160,11 @@ namespace Album.customXaml
                          *  复制文件夹
                          */
                         string destpath = FileUtils.getDestdirectoryName(sourcePath, currentFile, 0);
+                        if (string.IsNullOrEmpty(destpath))
+                        {
+                            copyFail("存在部分文件名过长，不能复制");
+                            return;
+                        }
                         DirectoryInfo di = new DirectoryInfo(sourcePath);
                         neadCopyDirectoryList.Add(destpath);
                         calculate(di, destpath, neadCopyFileList, neadCopyDirectoryList);
@@ -187,7 +194,7 @@ namespace Album.customXaml
                 // creatDirectoryAndCopyFile raises copyFinish itself with every file it copied.
                 creatDirectoryAndCopyFile(neadCopyFileList, neadCopyDirectoryList);
 
-                if (type == MoveType.FILE_CUT)
+                if (type == MoveType.FILE_CUT && !isIntter)
                 {
                     // Loose files were deleted as they were moved, so only source folders are left
                     // to remove.
@@ -201,7 +208,6 @@ namespace Album.customXaml
 
 
                 }
-                copyFinish(FilePath);
             }));
             copyThread.SetApartmentState(System.Threading.ApartmentState.STA);
             //这个参数一定要写，否则窗口关闭的时候
@@ -283,7 +289,7 @@ namespace Album.customXaml
                             // The counter is 1-based, e.g. "3/10" for the third of ten files.
                             upDateCopyFlag("开始移动  " + (num + 1) + "/" + neadCopyFileList.Count);
                             startCopyFile(bean.sourcepath, bean.destpath, false);
-                            if (type == MoveType.FILE_CUT)
+                            if (type == MoveType.FILE_CUT && !isIntter)
                                 FileSystem.DeleteFile(bean.sourcepath);
                         }
                         else if (type == MoveType.FILE_COPY)
@@ -291,13 +297,16 @@ namespace Album.customXaml
                             upDateCopyFlag("开始复制  " + (num + 1) + "/" + neadCopyFileList.Count);
                             startCopyFile(bean.sourcepath, bean.destpath, false);
                         }
+                        if (isIntter)
+                            return;
                         FilePath.Add(neadCopyFileList[num].destpath);
                     }
                 }
                 copyFinish(FilePath);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                copyFail(ex.Message);
             }
 
         }
@@ -352,10 +361,16 @@ namespace Album.customXaml
         /// </summary>
         private void upDateCopyFlag(string s)
         {
-            this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
+            try
             {
-                copyflag.Text = s;
-            }));
+                this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
+                {
+                    copyflag.Text = s;
+                }));
+            }
+            catch (System.Threading.ThreadInterruptedException)
+            {
+            }
         }
 
 
