@@ -111,8 +111,8 @@ namespace Album.customXaml
                     this.hint.Text = "文件名未修改";
                     return;
                 }
-                // An item with no extension goes down the directory path.
-                if (this.MyItem.fileInfo.Extension == "")
+                // A directory goes down the directory path.
+                if (Directory.Exists(this.MyItem.getFilePath()))
                 {
                     string tempPath = this.MyItem.getFilePath();
                     string path = tempPath.Substring(0, tempPath.LastIndexOf("\\")) + "\\" + deleName;
