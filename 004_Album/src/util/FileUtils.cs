@@ -33,6 +33,8 @@ namespace Album.util
         public static extern IntPtr _lopen(string lpPathName, int iReadWrite);
         [DllImport("kernel32.dll")]
         public static extern bool CloseHandle(IntPtr hObject);
+        [DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
 
 
         /*
@@ -209,7 +211,15 @@ namespace Album.util
                         // Resamples the source to the size chosen by InitializeImageSize.
                         System.Drawing.Bitmap resultImage = new System.Drawing.Bitmap(sourceImage, imageWidth, imageHeight);
                         IntPtr intPtr = resultImage.GetHbitmap();//Bitmap
-                        BitmapSource bitmapSource = Imaging.CreateBitmapSourceFromHBitmap(intPtr, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                        BitmapSource bitmapSource;
+                        try
+                        {
+                            bitmapSource = Imaging.CreateBitmapSourceFromHBitmap(intPtr, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                        }
+                        finally
+                        {
+                            DeleteObject(intPtr);
+                        }
                         // Frozen so the source can cross threads; the WriteableBitmap below copies
                         // it before the drawing objects are disposed.
                         bitmapSource.Freeze();
@@ -375,23 +385,21 @@ namespace Album.util
             // "D:\x\b.jpg"; filename must contain a backslash and currentFile should end without
             // one.
             string destFileName = currentFile + filename.Substring(filename.LastIndexOf("\\"));
-            string fileExtension = filename;
-            if (filename.Contains("."))
-            {
-                fileExtension = filename.Substring(filename.LastIndexOf("."));
-            }
             string newFileName = filename.Substring(filename.LastIndexOf("\\"));
+            int dotIndex = newFileName.LastIndexOf(".");
+            string baseName = dotIndex < 0 ? newFileName : newFileName.Substring(0, dotIndex);
+            string fileExtension = dotIndex < 0 ? "" : newFileName.Substring(dotIndex);
             // Clash order: "b.jpg", then "b - 副本.jpg", then "b - 副本(1).jpg", "b - 副本(2).jpg" and
             // so on.
             if (System.IO.File.Exists(destFileName))
             {
                 if (num == 0)
                 {
-                    destFileName = currentFile + newFileName.Substring(0, newFileName.LastIndexOf(".")) + " - 副本" + fileExtension;
+                    destFileName = currentFile + baseName + " - 副本" + fileExtension;
                 }
                 else
                 {
-                    destFileName = currentFile + newFileName.Substring(0, newFileName.LastIndexOf(".")) + " - 副本(" + num + ")" + fileExtension;
+                    destFileName = currentFile + baseName + " - 副本(" + num + ")" + fileExtension;
                 }
             }
             // Recursion goes one level deeper per taken copy name until a free one is found.
@@ -840,13 +848,8 @@ namespace Album.util
 
         public int GetHashCode(string[] obj)
         {
-            // Sum of element lengths, e.g. {"ab","c"} gives 3.
-            int i = 0;
-            foreach (string s in obj)
-            {
-                i += s.Length;
-            }
-            return i.GetHashCode();
+            // Constant, since arrays that Equals matches can differ in element lengths.
+            return 0;
         }
     }
 }
