@@ -70,7 +70,7 @@ namespace Album.util
                 {
                     // PropertyChanged is raised before the store, with the index as the property
                     // name, so listeners still read the old value.
-                    if (!this[index].Equals(value))
+                    if (!EqualityComparer<T>.Default.Equals(this[index], value))
                     {
                         if (PropertyChanged != null)
                         {
@@ -83,10 +83,13 @@ namespace Album.util
 
             new public void Clear()
             {
-                base.Clear();
-                // Clear reports "-1" as the property name instead of an index and raises no
-                // RemoveInform.
-                NotifyPropertyChanged((-1).ToString());
+                lock (ThreadLocker)
+                {
+                    base.Clear();
+                    // Clear reports "-1" as the property name instead of an index and raises no
+                    // RemoveInform.
+                    NotifyPropertyChanged((-1).ToString());
+                }
             }
 
             
