@@ -60,8 +60,8 @@ namespace Album.util
             }
             thread = new Thread(delegate()
             {
-                // Any exception, including an interrupt from stop(), ends the search quietly and
-                // skips searchFinish.
+                // An interrupt from stop() ends the search quietly and skips searchFinish; any
+                // other exception ends the search and still raises searchFinish.
                 try
                 {
                     // The flag is checked again before each match is sent, so a stop takes effect
@@ -119,6 +119,19 @@ namespace Album.util
                 }
                 catch (Exception)
                 {
+                    if (!isIntter)
+                    {
+                        try
+                        {
+                            Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(delegate
+                            {
+                                searchFinish();
+                            }));
+                        }
+                        catch (Exception)
+                        {
+                        }
+                    }
                 }
             });
 
