@@ -42,6 +42,20 @@ namespace Tests
                     Assert.Equal(pages[n - 1], File.ReadAllBytes(Path.Combine(outDir, "0" + n + ".thmf")));
                     Assert.Equal("color\n#FF00000" + n + "\n", File.ReadAllText(Path.Combine(outDir, "0" + n + ".txt")));
                 }
+
+                // An entry that cannot be written is skipped without shifting the ones after it.
+                string blockedDir = Directory.CreateDirectory(Path.Combine(dir, "blocked")).FullName;
+                Directory.CreateDirectory(Path.Combine(blockedDir, "01.thmf"));
+                Assert.True(new ComposeDecompose().DecomposeFile(hmf, blockedDir));
+                Assert.Equal(pages[1], File.ReadAllBytes(Path.Combine(blockedDir, "02.thmf")));
+
+                // A cut-off board file ends the unpacking instead of spinning on the missing bytes.
+                using (FileStream fs = new FileStream(hmf, FileMode.Open))
+                {
+                    fs.SetLength(fs.Length - 1000);
+                }
+                string cutDir = Directory.CreateDirectory(Path.Combine(dir, "cut")).FullName;
+                Assert.True(System.Threading.Tasks.Task.Run(() => new ComposeDecompose().DecomposeFile(hmf, cutDir)).Wait(10000));
             }
             finally
             {

@@ -276,6 +276,7 @@ namespace JalteLor
             {
 				ZalvaLor.LogHelper.Error("SaveFile Error: " + e.ToString());
                 Debug.WriteLine(e.Message);
+                fsReader.Seek(FI.FileLength, SeekOrigin.Current);
                 return;
             }
 
@@ -286,9 +287,9 @@ namespace JalteLor
             {
                 if (nCount > 1024L)
                 {
-                    fsReader.Read(bFile, 0, 1024);
-                    fs.Write(bFile, 0, 1024);
-                    nCount -= 1024L;
+                    re = fsReader.Read(bFile, 0, 1024);
+                    fs.Write(bFile, 0, re);
+                    nCount -= re;
                 }
                 else
                 {
@@ -296,7 +297,7 @@ namespace JalteLor
                     fs.Write(bFile, 0, re);
                     nCount -= re;
                 }
-            } while (nCount > 0L);
+            } while (nCount > 0L && re > 0);
 
             fs.Close();
         }
