@@ -85,9 +85,9 @@ namespace JalteLor
               if (MainWindow.GetInstance().mainInkCanvas.strokeType == ZalvaLor.CustomStrokes.StrokeType.Highlighter)
               {
                   // The highlighter's own colour and width take the editor colour and the current
-                  // slider value.
+                  // slider value plus 4.
                   MainWindow.GetInstance().mainInkCanvas.HighlighterColor = colorSelect.currentSelectColor;
-                  MainWindow.GetInstance().mainInkCanvas.HighlighterWidth = colorSelect.sliSize.Value;
+                  MainWindow.GetInstance().mainInkCanvas.HighlighterWidth = colorSelect.sliSize.Value + 4;
                   // Color.ToString() gives "#AARRGGBB", so Substring(3, 6) keeps only RRGGBB and
                   // "#80" sets alpha to 0x80, about half opacity. Yellow "#FFFFFF00" becomes
                   // "#80FFFF00". HighlighterColor keeps the opaque colour; only the drawing colour
@@ -100,7 +100,7 @@ namespace JalteLor
                   // The hard pen's colour and width are updated here. The emphasis and soft pens
                   // only change the drawing colour.
                   MainWindow.GetInstance().mainInkCanvas.HardColor = colorSelect.currentSelectColor;
-                  MainWindow.GetInstance().mainInkCanvas.HardWidth = colorSelect.sliSize.Value;
+                  MainWindow.GetInstance().mainInkCanvas.HardWidth = colorSelect.sliSize.Value + 4;
                   colorSelect.BezPath.Stroke = new SolidColorBrush(colorSelect.currentSelectColor);
                   MainWindow.GetInstance().mainInkCanvas.inkDrawingColor = colorSelect.currentSelectColor;
               }
