@@ -114,7 +114,7 @@ namespace JalteLor
             if (MainWindow.GetInstance().mainInkCanvas.strokeType == ZalvaLor.CustomStrokes.StrokeType.HyalineBrush)
             {
                 MainWindow.GetInstance().mainInkCanvas.HighlighterColor = currentSelectColor;
-                MainWindow.GetInstance().mainInkCanvas.HighlighterWidth = sliSize.Value;
+                MainWindow.GetInstance().mainInkCanvas.HighlighterWidth = sliSize.Value + 4;
                 // Color.ToString() yields "#AARRGGBB", so Substring(3, 6) keeps only RRGGBB, and
                 // the "#80" prefix sets alpha to 0x80 (about 50%). For example, #FFF6684F becomes
                 // #80F6684F. Only the ink and preview get the translucent colour; HighlighterColor
@@ -126,7 +126,7 @@ namespace JalteLor
             else if (MainWindow.GetInstance().mainInkCanvas.strokeType == ZalvaLor.CustomStrokes.StrokeType.DiffusionStroke)
             {
                 MainWindow.GetInstance().mainInkCanvas.HardColor = currentSelectColor;
-                MainWindow.GetInstance().mainInkCanvas.HardWidth = sliSize.Value;
+                MainWindow.GetInstance().mainInkCanvas.HardWidth = sliSize.Value + 4;
                 BezPath.Stroke = new SolidColorBrush(currentSelectColor);
                 MainWindow.GetInstance().mainInkCanvas.inkDrawingColor = currentSelectColor;
             }
@@ -169,17 +169,18 @@ namespace JalteLor
             currentSelectColor = (Color)selectEleipse.Tag;
             // This loads the slot's colour into the editor so it can be adjusted from there.
             MainWindow.GetInstance().WB_Bottom_Tool.Brush_Pen.XAML_ColorEditor.SelectedColor = currentSelectColor;
+            Color inkColor = currentSelectColor;
             if (MainWindow.GetInstance().mainInkCanvas.strokeType == ZalvaLor.CustomStrokes.StrokeType.HyalineBrush)
             {
                 MainWindow.GetInstance().mainInkCanvas.HighlighterColor = currentSelectColor;
-                MainWindow.GetInstance().mainInkCanvas.HighlighterWidth = sliSize.Value;
-                currentSelectColor = (Color)ColorConverter.ConvertFromString("#80" + currentSelectColor.ToString().Substring(3, 6));
-                BezPath.Stroke = new SolidColorBrush(currentSelectColor);
+                MainWindow.GetInstance().mainInkCanvas.HighlighterWidth = sliSize.Value + 4;
+                inkColor = (Color)ColorConverter.ConvertFromString("#80" + currentSelectColor.ToString().Substring(3, 6));
+                BezPath.Stroke = new SolidColorBrush(inkColor);
             }
             else if (MainWindow.GetInstance().mainInkCanvas.strokeType == ZalvaLor.CustomStrokes.StrokeType.DiffusionStroke)
             {
                 MainWindow.GetInstance().mainInkCanvas.HardColor = currentSelectColor;
-                MainWindow.GetInstance().mainInkCanvas.HardWidth = sliSize.Value;
+                MainWindow.GetInstance().mainInkCanvas.HardWidth = sliSize.Value + 4;
                 BezPath.Stroke = new SolidColorBrush(currentSelectColor);
             }
             else
@@ -187,7 +188,7 @@ namespace JalteLor
                 BezPath.Stroke = new SolidColorBrush(currentSelectColor);
             }
 
-            MainWindow.GetInstance().mainInkCanvas.inkDrawingColor = currentSelectColor;
+            MainWindow.GetInstance().mainInkCanvas.inkDrawingColor = inkColor;
             // The Image sits inside the same slot Grid that has addColor_MouseDown. Marking the
             // event handled keeps the click from bubbling there and rebuilding the slot from the
             // editor's colour.
@@ -262,7 +263,7 @@ namespace JalteLor
             {
 
                 MainWindow.GetInstance().mainInkCanvas.HighlighterColor = currentSelectColor;
-                MainWindow.GetInstance().mainInkCanvas.HighlighterWidth = sliSize.Value;
+                MainWindow.GetInstance().mainInkCanvas.HighlighterWidth = sliSize.Value + 4;
                 MainWindow.GetInstance().mainInkCanvas.inkDrawingColor = (Color)ColorConverter.ConvertFromString("#80" + currentSelectColor.ToString().Substring(3, 6));
 
                 BezPath.Stroke = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#80" + currentSelectColor.ToString().Substring(3, 6)));
@@ -270,7 +271,7 @@ namespace JalteLor
             else if (MainWindow.GetInstance().mainInkCanvas.strokeType == ZalvaLor.CustomStrokes.StrokeType.DiffusionStroke)
             {
                 MainWindow.GetInstance().mainInkCanvas.HardColor = currentSelectColor;
-                MainWindow.GetInstance().mainInkCanvas.HardWidth = sliSize.Value;
+                MainWindow.GetInstance().mainInkCanvas.HardWidth = sliSize.Value + 4;
                 BezPath.Stroke = new SolidColorBrush(currentSelectColor);
                 MainWindow.GetInstance().mainInkCanvas.inkDrawingColor = currentSelectColor;
             }
