@@ -215,6 +215,7 @@ namespace JalteLor
                         // Page numbers in file names start at 1.
                         string fileName = string.Format("Page-{0}.png", (i + 1));
                         image.Save(importSaveDir + fileName, System.Drawing.Imaging.ImageFormat.Png);
+                        image.Dispose();
                         Thread.Sleep(20);
 
                         strlist.Add(importSaveDir + fileName);
