@@ -25,12 +25,10 @@ namespace JalteLor.CustomControl
             if (deltaTranslation >= this.ScrollableHeight - (SCROLLVIEWER_ITEM_HEIGHT / 2) && e.DeltaManipulation.Translation.Y < 0)
             {
                 this.ScrollToVerticalOffset(0);
-                System.Threading.Thread.Sleep(1000);
             }
             else if (this.VerticalOffset == 0 && e.DeltaManipulation.Translation.Y > 0)
             {
                 this.ScrollToVerticalOffset(this.ScrollableHeight);
-                System.Threading.Thread.Sleep(1000);
             }
             base.OnManipulationDelta(e);
         }
