@@ -206,8 +206,9 @@ namespace JalteLor
             try
             {
                 using (MemoryStream ms = new MemoryStream(bytes))
+                using (Bitmap source = new Bitmap(ms))
                 {
-                    return new Bitmap(ms);
+                    return new Bitmap(source);
                 }
             }
             catch
@@ -232,6 +233,7 @@ namespace JalteLor
                 //关闭流，部分情景下无法关闭流，导致文件被占用，
                 //采用释放资源
                 image = null;
+                fs.Position = 0;
                 using (System.Drawing.Image result = System.Drawing.Image.FromStream(fs))
                 {
                     return new Bitmap(result);
