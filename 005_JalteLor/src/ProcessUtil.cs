@@ -46,10 +46,9 @@ namespace JalteLor
                 Process[] process = Process.GetProcesses(); //获取当前正在运行的进程
                 foreach (Process p in process)
                 {
-                    // This is a substring, case-sensitive match, so "Camera" also matches
-                    // "CameraHelper". Any enumeration error is reported as the process being
-                    // present.
-                    if (p.ProcessName.Contains(processName))//如果包含要查找的exe名称则存在
+                    // This is an exact, case-insensitive name match, the same one Close uses.
+                    // Any enumeration error is reported as the process being absent.
+                    if (string.Equals(p.ProcessName, processName, StringComparison.OrdinalIgnoreCase))
                     {
                         return true;
                     }
@@ -60,7 +59,7 @@ namespace JalteLor
             catch(Exception ae)
             {
                 LogHelper.Exception(ae);
-                return true;
+                return false;
             }
         }
 
