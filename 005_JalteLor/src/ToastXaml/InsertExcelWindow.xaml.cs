@@ -56,16 +56,16 @@ namespace JalteLor.ToastXaml
         {
             for (int i = 4; i <= (1002); i++)
             {
-                // The labels cycle through 1..20. For example, i = 4 gives 6 and i = 19 gives 1.
-                int num = (i + 1) % MAX_ROWCOL_COUNT + 1;
-                AddScrollViewerItem(grid, num, i + (2));
+                // The labels cycle through 1..20. For example, i = 4 gives 20 and i = 5 gives 1.
+                int num = (i + 15) % MAX_ROWCOL_COUNT + 1;
+                AddScrollViewerItem(grid, num, i - 4);
             }
             // 24 * 3 equals the 72-unit item height, so this starts 1001 items down and leaves
             // room to scroll both ways. At offset 72072 the reported value is 1001 % 20 + 1 = 2.
             sclvRowCount.ScrollToVerticalOffset(((double)24) * 3 * 1001);
             sclvColCount.ScrollToVerticalOffset(((double)24) * 3 * 1001);
-            SetSelectedTextRowSize();
-            SetSelectedTextColSize();
+            if (grid == grdRowCount) SetSelectedTextRowSize();
+            if (grid == grdColCount) SetSelectedTextColSize();
         }
 
         private void ScrollFeedback(object sender, ManipulationBoundaryFeedbackEventArgs e)
