@@ -144,6 +144,11 @@ namespace JalteLor.ToastXaml
                {
                    this.Visibility = Visibility.Hidden;
 
+                   if (myNot == this)
+                   {
+                       this.Close();
+                   }
+
                    if (myNot != null)
                    {
                        myNot = null;
