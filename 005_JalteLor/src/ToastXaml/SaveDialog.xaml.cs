@@ -464,11 +464,24 @@ namespace JalteLor.ToastXaml
                     }
                     catch (Exception ex)
                     {
-                        // On any failure the error is logged and the dialog closes at once.
+                        // On any failure the error is logged and the failure view stays for 2 s
+                        // before the dialog closes.
                         GlobalConst.SAGER_REC_LOG("Save_MouseDown Error: " + ex.ToString(), GlobalConst.DebugLevelType.Info);
+                        if (sb != null)
+                        {
+                            sb.Remove(loading);
+                        }
+                        loadShowView1.Visibility = Visibility.Collapsed;
                         SaveFailView.Visibility = Visibility.Visible;
                         SaveFailText.Text = "保存失败";
-                        Close();
+                        DispatcherTimer failTimer = new DispatcherTimer();
+                        failTimer.Interval = TimeSpan.FromMilliseconds(2000);
+                        failTimer.Tick += (object o3, EventArgs e3) =>
+                        {
+                            failTimer.Stop();
+                            Close();
+                        };
+                        failTimer.Start();
                     }
                 }));
             });
