@@ -92,7 +92,7 @@ namespace JalteLor.ToastXaml
         /// <summary>
         /// Uploads to the domain address on a background thread. A "false" result or a response
         /// code other than "0" falls back to shareByIp, which is called from the UI thread and
-        /// starts its own thread. Exceptions are only logged, so the loading view stays up.
+        /// starts its own thread. An exception is logged and falls back to shareByIp too.
         /// </summary>
         private void shareByDomain(string flog, string date, string Archive)
         {
@@ -131,6 +131,7 @@ namespace JalteLor.ToastXaml
                 catch (Exception ex)
                 {
                     Common.GlobalConst.SAGER_REC_LOG("shareByDomain Error:\n" + ex.ToString(), Common.GlobalConst.DebugLevelType.Normal);
+                    this.Dispatcher.Invoke(new System.Action(delegate { shareByIp(flog, date, Archive); }));
                 }
             }
               ));
@@ -184,7 +185,8 @@ namespace JalteLor.ToastXaml
                 }
                 catch (Exception ex)
                 {
-                   
+                    Common.GlobalConst.SAGER_REC_LOG("shareByIp Error:\n" + ex.ToString(), Common.GlobalConst.DebugLevelType.Normal);
+                    this.Dispatcher.Invoke(new System.Action(delegate { onFail(); }));
                 }
             }
             ));
@@ -244,6 +246,8 @@ namespace JalteLor.ToastXaml
                 }
                 catch (Exception ex)
                 {                   
+                    Common.GlobalConst.SAGER_REC_LOG("UploadFileLocalNetWork Error:\n" + ex.ToString(), Common.GlobalConst.DebugLevelType.Normal);
+                    this.Dispatcher.Invoke(new System.Action(delegate { onFailLocalNetWork(); }));
                 }
             }));
             t.SetApartmentState(ApartmentState.STA);
