@@ -16,10 +16,10 @@ namespace JalteLor.ToastXaml
     public partial class SearchTypeFile : Window
     {
         /// <summary>
-        /// Static, so it is shared by every instance. GetInstance sets it false again only after
-        /// closing the previous window.
+        /// Per instance, so stopping one window's scan does not depend on later windows.
+        /// GetInstance sets it false on the new window after closing the previous one.
         /// </summary>
-        private static bool isStop = false;
+        private volatile bool isStop = false;
         private Thread thread;
 
         //定义自定义委托
@@ -56,7 +56,7 @@ namespace JalteLor.ToastXaml
                 staticInstance.closeWindow();
                 staticInstance = new SearchTypeFile();
             }
-            isStop = false;
+            staticInstance.isStop = false;
             return staticInstance;
         }
 
