@@ -54,8 +54,8 @@ namespace JalteLor.Util
         public static DispatcherTimer StartDispatcherTimerEx(double seconds, Action<DispatcherTimer, EventArgs> handle)
         {
             DispatcherTimer m_Timer = new DispatcherTimer();
-            // Ticks every 10 ms.
-            m_Timer.Interval = TimeSpan.FromSeconds(0.01);
+            // Ticks every given number of seconds.
+            m_Timer.Interval = TimeSpan.FromSeconds(seconds);
             m_Timer.Tick += (sender, eventArg) =>
             {
                 DispatcherTimer timer = sender as DispatcherTimer;
