@@ -47,6 +47,7 @@ namespace JalteLor
                 // image.
                 if (string.IsNullOrEmpty(pg) || !File.Exists(pg))
                 {
+                    this.InkCanvasPic.Source = null;
                     this.InkCanvasPicGrid.Background = MainWindow._instance.GetBkSetNew(bk);
                 }
                 else
