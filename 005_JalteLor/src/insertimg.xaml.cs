@@ -33,6 +33,7 @@ namespace JalteLor
         public delegate void insertImg(List<string> imgPath);
         public event insertImg insertImage;
         ToastXaml.SearchTypeFile stf = null;
+        private string scanKeyWord = "";
         /// <summary>
         /// There is only one window at a time. count is refreshed on every call, even when the
         /// existing window is reused, because the ten-image limit depends on it.
@@ -119,8 +120,8 @@ namespace JalteLor
             stackPanelTab.Children.Add(cp);
             Pt_selectClick(null, cp);
             bool key = false;
-            // Existing keys are kept, so cached scans survive a device refresh. Entries are never
-            // removed here.
+            // Existing keys are kept, so the local folder's cached scan survives a device refresh.
+            // Entries are never removed here.
             foreach (string s in dic.Keys)
             {
                 if (s.Equals(GlobalConst.localPath))
@@ -182,6 +183,11 @@ namespace JalteLor
                             {
                                 dic.Add(d.RootDirectory.Name, null);
                             }
+                            else
+                            {
+                                // The same root may now belong to a different device, so it is scanned again.
+                                dic[d.RootDirectory.Name] = null;
+                            }
                             isFirst = true;
                         }
                     }
@@ -226,6 +232,7 @@ namespace JalteLor
                     currentAllFile = new List<FileInfo>(dic[filePath]);
                 }
 
+                page = 1;
                 List<FileInfo> tempLists = new List<FileInfo>();
                 if (currentAllFile.Count >= PAGE_SIZE)
                 {
@@ -292,7 +299,8 @@ namespace JalteLor
                 currentAllFile.Clear();
                 // The search window fills currentAllFile in place. Stf_allFinish then caches that
                 // list under filePath and redraws, so this call shows nothing by itself.
-                stf.getFiles(currentAllFile, filePath, imgType,keyWord);
+                scanKeyWord = keyWord;
+                stf.getFiles(currentAllFile, filePath, imgType, "");
             }
         }
 
@@ -329,7 +337,7 @@ namespace JalteLor
                         // stays intact later because wrapPanelUpdate replaces currentAllFile with
                         // a copy before anything clears it again.
                         dic[dir] = currentAllFile;
-                        wrapPanelUpdate(dir, "");
+                        wrapPanelUpdate(dir, scanKeyWord);
                     }
                     else
                     {
@@ -337,7 +345,10 @@ namespace JalteLor
                         // this tab scans again.
                         ToastXaml.MyNotification.getInstence().showMessage("搜索结果为空");
                     }
-                    stf.closeWindow();
+                    if (stf != null)
+                    {
+                        stf.closeWindow();
+                    }
                 };
                 timer.IsEnabled = true;//启动计时器  
             }
