@@ -72,7 +72,11 @@ namespace JalteLor
 
         private void inkCanvasGrid_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            if (IsClickForInkCanvasGrid) return;
+            if (IsClickForInkCanvasGrid)
+            {
+                IsClickForInkCanvasGrid = false;
+                if (e.StylusDevice != null) return;
+            }
 
             // Only the selected thumbnail shows its add buttons.
             foreach (ViewInkCanvas inkCanvas in leftCanvas.Children)
@@ -110,14 +114,18 @@ namespace JalteLor
             PathGrid inkCanvas = ((Grid)sender).Tag as PathGrid;
             OnRemove(inkCanvas);
             e.Handled = true;
-            // Same guard as for the page grid: once set, closeImg_MouseDown skips removal so a
-            // touch does not remove twice.
+            // Same guard as for the page grid: while set, closeImg_MouseDown skips the promoted
+            // mouse event so a touch does not remove twice.
             IsClickForCloseImg = true;
         }
 
         private void closeImg_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            if (IsClickForCloseImg) return;
+            if (IsClickForCloseImg)
+            {
+                IsClickForCloseImg = false;
+                if (e.StylusDevice != null) return;
+            }
             PathGrid inkCanvas = ((Grid)sender).Tag as PathGrid;
             OnRemove(inkCanvas);
             e.Handled = true;
