@@ -26,14 +26,13 @@ namespace ZaldaLor.Draw
 			{
 				return StringsOf16Bin[val];
 			}
+			// The value is clamped before scaling, so the text always fits in two hex digits.
+			if (val > 25.5)
+			{
+				val = 25.5;
+			}
 			//乘以10方式 
 			int temp = (int)(val * 10.0);
-			// The clamp changes only the cache key; temp was computed before it, so the text comes
-			// from the unclamped value.
-			if (val > 255.0)
-			{
-				val = 255.0;
-			}
 			//转化为16进制字符
 			string t = temp.ToString("X2");
 			lock (mutex)
