@@ -82,6 +82,13 @@ namespace Tests
             var group = rest.GetSingleGroup(course);
             Assert.Equal("teacher", group.chiefUserId);
             Assert.Equal("teacher,student", group.userIdList);
+
+            // A name that is part of a member's name is still a new member.
+            var teach = new AuthorityAdapter();
+            teach.SetOnReDrawBoardData(got.Add);
+            teach.Start(course, "teach", false);
+            Assert.True(got.TryTake(out board, 5000));
+            Assert.Equal("teacher,student,teach", rest.GetSingleGroup(course).userIdList);
             server.Stop();
         }
     }

@@ -118,9 +118,8 @@ namespace ZaldaLor.Impl
 		{
 			string userList = groupInfoX.userIdList;
 			localGroupInfo = new LocalGroupInfo();
-			// The check is a substring match on the user list, so a name that is part of another
-			// name also counts as present.
-			if (!string.IsNullOrEmpty(userList) && userList.Contains(userName))
+			// The check matches the name only as a whole entry of the user list.
+			if (!string.IsNullOrEmpty(userList) && ContainsUser(userList, userName))
 			{
 				GlobalConst.LogDebug("create group error! The user has already existed!");
 			}
@@ -156,6 +155,30 @@ namespace ZaldaLor.Impl
 				//执行回调重绘历史数据
 				onHistoryCanvsData(tmpStr);
 			}
+		}
+
+		private static bool ContainsUser(string list, string name)
+		{
+			if (string.IsNullOrEmpty(name))
+			{
+				return list.Contains(name);
+			}
+			int index = list.IndexOf(name, StringComparison.Ordinal);
+			while (index >= 0)
+			{
+				int end = index + name.Length;
+				if ((index == 0 || !IsNameChar(list[index - 1])) && (end == list.Length || !IsNameChar(list[end])))
+				{
+					return true;
+				}
+				index = list.IndexOf(name, index + 1, StringComparison.Ordinal);
+			}
+			return false;
+		}
+
+		private static bool IsNameChar(char c)
+		{
+			return char.IsLetterOrDigit(c) || c == '_' || c == '.' || c == '-' || c == '@';
 		}
 
         /// <summary>
