@@ -21,6 +21,8 @@ namespace ZaldaLor.Impl
         private DrawAdapter drawAdapter = new DrawAdapter();
         private IAuthorityAdapter authorityAdapter = new AuthorityAdapter();
         private IDrawHandle canvas = null;
+        private Func<byte[]> onSaveBoardData = null;
+        private Action<byte[]> onReDrawBoardData = null;
 
         /// <summary>
         /// 设置远端白板服务器
@@ -37,11 +39,13 @@ namespace ZaldaLor.Impl
         public Action<SelectedBackgroundManage> BackGroundHandle { get; set; }
         public void SetOnSaveBoardData(Func<byte[]> callback)
         {
+            onSaveBoardData = callback;
             authorityAdapter.SetOnSaveBoardData(callback);
         }
 
         public void SetOnReDrawBoardData(Action<byte[]> callback)
         {
+            onReDrawBoardData = callback;
             authorityAdapter.SetOnReDrawBoardData(callback);
         }
 
@@ -104,10 +108,9 @@ namespace ZaldaLor.Impl
                 canvas.WriteAble = writeAble;
                 canvas.SetOnCommand(SendToRemote);
             }
-            // Both board callbacks are cleared before start, so no history is redrawn and nothing
-            // is saved unless they are set again later.
-            authorityAdapter.SetOnReDrawBoardData(null);
-            authorityAdapter.SetOnSaveBoardData(null);
+            // Both board callbacks are set before start from the last values given by the caller.
+            authorityAdapter.SetOnReDrawBoardData(onReDrawBoardData);
+            authorityAdapter.SetOnSaveBoardData(onSaveBoardData);
             authorityAdapter.Start(courseId, userName, isTeacher);
         }
 
