@@ -73,9 +73,10 @@ namespace ZaldaLor.Local.UDP.Message
                 GlobalConst.SAGER_REC_LOG("SourceApp: " + sourceApp, GlobalConst.DebugLevelType.Trace);
             GlobalConst.SAGER_REC_LOG("CommandType: " + commandType.ToString(), GlobalConst.DebugLevelType.Trace);
             GlobalConst.SAGER_REC_LOG("CommandTypeStr: " + commandTypeStr, GlobalConst.DebugLevelType.Trace);
-            // Throws NullReferenceException when detailMessage was never set, because this class
+            // detailMessage is null when it was never set, because this class
             // gives it no default.
-            detailMessage.printMessageDetail();
+            if (detailMessage != null)
+                detailMessage.printMessageDetail();
         }
         #endregion
     }
