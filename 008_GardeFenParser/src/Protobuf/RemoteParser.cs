@@ -178,6 +178,7 @@ namespace GardeFenParser.Protobuf
             }
 
             ZalvaLor.Area.AreaItem area = new ZalvaLor.Area.AreaItem();
+            item.Area = area;
 
             // If neither value matches, Operate keeps the AreaItem default.
             if(HiAreaOperate.Remove == areaItem.Operate)
