@@ -44,9 +44,10 @@ namespace GardeFenParser.StringEx
         {
             msg.Append(EnumUtil.GetEnumStr3(figure.Figure));
             msg.Append(EnumUtil.GetEnumStr3(figure.Operate));
-            // A D format specifier has no effect on a string, so the name is appended as it is. It
-            // must be exactly 22 characters or the pen width and matrix offsets move.
-            msg.Append((string.Format("{0:D22}", figure.Name)));
+            // The name is padded with spaces or cut to exactly 22 characters so the pen width and
+            // matrix offsets do not move.
+            string name = string.Format("{0,-22}", figure.Name);
+            msg.Append(name.Substring(0, STROKE_NAME_LEN));
             msg.Append(EnumUtil.GetEnumStr3(figure.PenWidth));
         }
 
