@@ -70,7 +70,7 @@ namespace GardeFenRemote.Impl.Local
             }
 
             // Asks any previous playback to stop and waits up to 600 ms. If it has not finished by
-            // then, two threads can run at once.
+            // then, it stops on its own once it sees it has been replaced.
             if (null != this.thread)
             { 
                 this.isPlay = false;
@@ -79,6 +79,7 @@ namespace GardeFenRemote.Impl.Local
             
             this.thread = new Thread(this.OnThread);
             this.thread.IsBackground = true;
+            this.isPlay = true;
             this.thread.Start();
         }
 
@@ -128,7 +129,6 @@ namespace GardeFenRemote.Impl.Local
                 return;
             }
             
-            this.isPlay = true;
             // isFirst is never set to true, so the board is cleared before every pass, including
             // the first.
             var isFirst = false;
@@ -142,7 +142,7 @@ namespace GardeFenRemote.Impl.Local
                 isFirst = false;
                 this.HandleMessage(messages);
             }
-            while (this.isPlay);
+            while (this.isPlay && this.thread == Thread.CurrentThread);
 
             Thread.Sleep(20);
             this.OnHandleMessage(START_COMMAND);
@@ -183,7 +183,7 @@ namespace GardeFenRemote.Impl.Local
         {
             foreach(var msg in msgs)
             {
-                if (!this.isPlay)
+                if (!this.isPlay || this.thread != Thread.CurrentThread)
                 {
                     break;
                 }
