@@ -70,6 +70,7 @@ namespace GardeFenRemote.Impl.Local
                 this.thread.Join(600);
             }
 
+            this.isPlay = true;
             this.thread = new Thread(this.OnThread);
             this.thread.IsBackground = true;
             this.thread.Start();
@@ -114,7 +115,6 @@ namespace GardeFenRemote.Impl.Local
                 return;
             }
 
-            this.isPlay = true;
             // Never becomes true, so every pass starts by clearing the board.
             var isFirst = false;
             do
@@ -126,7 +126,7 @@ namespace GardeFenRemote.Impl.Local
                 isFirst = false;
                 this.HandleMessage(messages);
             }
-            while (this.isPlay);
+            while (this.isPlay && Thread.CurrentThread == this.thread);
 
             Thread.Sleep(20);
             this.OnHandleMessage(START_COMMAND);
@@ -164,7 +164,7 @@ namespace GardeFenRemote.Impl.Local
         {
             foreach (var msg in msgs)
             {
-                if (!this.isPlay)
+                if (!this.isPlay || Thread.CurrentThread != this.thread)
                 {
                     break;
                 }
