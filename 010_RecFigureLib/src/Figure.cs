@@ -114,6 +114,8 @@ namespace RecFigureLib
                     m_type = FIGURE_TYPE.CIRCLE;
                 else if (is_ellipse())
                     m_type = FIGURE_TYPE.ELLIPSE;
+                else
+                    m_type = FIGURE_TYPE.OTHER;
             }
             else
                 m_type = FIGURE_TYPE.OTHER;
