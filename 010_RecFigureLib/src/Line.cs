@@ -100,6 +100,8 @@ namespace RecFigureLib
             // matters here.
             for(int i = 0;i < num;i++)
             {
+                if (ReferenceEquals(lines[i], this))
+                    continue;
                 is_joined(lines[i]);
             }
         }
