@@ -360,7 +360,7 @@ namespace Album.customXaml
         /// </summary>
         public void SendMail()
         {
-            // The checks run in this order: empty, whole-string pattern, IsEmail on each ';' part,
+            // The checks run in this order: empty, pattern on each ';' or ',' part, IsEmail on each,
             // then the sender. Any failure shows a notification and returns before the UI switches
             // to the loading state.
             String receivePersonString = receivePersonTb.Text.ToString();
@@ -371,13 +371,13 @@ namespace Album.customXaml
             }
             else
             {
-                if (!Regex.IsMatch(receivePersonString, "^([a-zA-Z0-9_\\.\\-])+\\@(([a-zA-Z0-9\\-])+\\.)+([a-zA-Z0-9]{2,5})+$"))
+                if (!Array.TrueForAll(receivePersonString.Split(';', ','), a => Regex.IsMatch(a, "^([a-zA-Z0-9_\\.\\-])+\\@(([a-zA-Z0-9\\-])+\\.)+([a-zA-Z0-9]{2,5})+$")))
                 {
                     MyNotification.getInstence().showErrorMessage("收件人填写有误，请检查邮箱格式并用\",\"分割.", this);
                     return;
                 }
             }
-            string[] addresses = receivePersonString.Split(new char[] { ';' });
+            string[] addresses = receivePersonString.Split(new char[] { ';', ',' });
             foreach (string str in addresses)
             {
                 if (!IsEmail(str))

@@ -137,8 +137,8 @@ namespace JalteLor.ToastXaml
 
 
         /// <summary>
-        /// Checks run in this order: recipients not blank, whole text against the pattern, each ';'
-        /// entry through IsEmail, sender pattern, non-empty subject. The first failure shows a
+        /// Checks run in this order: recipients not blank, each ';' or ',' entry against the
+        /// pattern and through IsEmail, sender pattern, non-empty subject. The first failure shows a
         /// notification and returns before the spinner starts.
         /// </summary>
         public void SendMail()
@@ -149,13 +149,13 @@ namespace JalteLor.ToastXaml
                 MyNotification.getInstence().showErrorMessage("收件人邮箱不能为空！", this);
                 return;
             }
-            else if (!Regex.IsMatch(emailsTb, @"^([a-zA-Z0-9_\.\-])+\@(([a-zA-Z0-9\-])+\.)+([a-zA-Z0-9]{2,5})+$"))
+            else if (!Array.TrueForAll(emailsTb.Split(';', ','), a => Regex.IsMatch(a, @"^([a-zA-Z0-9_\.\-])+\@(([a-zA-Z0-9\-])+\.)+([a-zA-Z0-9]{2,5})+$")))
             {
                 MyNotification.getInstence().showErrorMessage("收件人填写有误，请检查邮箱格式并用\",\"分割.", this);
                 return;
             }
             // Split keeps empty entries, so a trailing ';' yields "", which IsEmail rejects.
-            string[] emails = emailsTb.Split(';');
+            string[] emails = emailsTb.Split(';', ',');
             foreach (string s in emails)
             {
                 if (!IsEmail(s))
