@@ -79,6 +79,10 @@ namespace JalteLor.ToastXaml
                            delegate
                            {
                                this.Visibility = System.Windows.Visibility.Hidden;
+                               if (myNot == this)
+                               {
+                                   this.Close();
+                               }
                                if (myNot != null)
                                {
                                    myNot = null;
