@@ -127,7 +127,8 @@ namespace Album.customXaml
                 }
                 catch (Exception e1)
                 {
-
+                    LogHelper.WriteLog(e1.Message);
+                    Dispatcher.Invoke(new Action(() => UploadFileByIp(attachments)));
                 }
 
             });
@@ -191,7 +192,8 @@ namespace Album.customXaml
                 }
                 catch (Exception e)
                 {
-
+                    LogHelper.WriteLog(e.Message);
+                    Dispatcher.Invoke(new Action(() => onFail()));
                 }
             });
             t1.SetApartmentState(ApartmentState.STA);
@@ -256,6 +258,7 @@ namespace Album.customXaml
                 catch (Exception e)
                 {
                     LogHelper.WriteLog(e.Message);
+                    Dispatcher.Invoke(new Action(() => onFailLocalNetWork()));
                 }
 
             });
@@ -332,6 +335,7 @@ namespace Album.customXaml
                  catch (Exception e)
                  {
                      LogHelper.WriteLog(e.Message);
+                     Dispatcher.Invoke(new Action(() => onFail()));
                  }
 
              });
@@ -369,7 +373,8 @@ namespace Album.customXaml
                }
                catch (Exception e)
                {
-
+                   LogHelper.WriteLog(e.Message);
+                   Dispatcher.Invoke(new Action(() => shareByIp(flog, date, Archive)));
                }
 
            });
