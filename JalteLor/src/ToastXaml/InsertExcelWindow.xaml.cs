@@ -60,10 +60,10 @@ namespace JalteLor.ToastXaml
                 int num = (i + 15) % MAX_ROWCOL_COUNT + 1;
                 AddScrollViewerItem(grid, num, i - 4);
             }
-            // 24 * 3 equals the 72-unit item height, so this starts 1001 items down and leaves
-            // room to scroll both ways. At offset 72072 the reported value is 1001 % 20 + 1 = 2.
-            sclvRowCount.ScrollToVerticalOffset(((double)24) * 3 * 1001);
-            sclvColCount.ScrollToVerticalOffset(((double)24) * 3 * 1001);
+            // This starts 1001 items of 72 units down and leaves room to scroll both ways. At
+            // offset 72072 the reported value is 1001 % 20 + 1 = 2.
+            sclvRowCount.ScrollToVerticalOffset(SelectScrollViewer.SCROLLVIEWER_ITEM_HEIGHT * 1001);
+            sclvColCount.ScrollToVerticalOffset(SelectScrollViewer.SCROLLVIEWER_ITEM_HEIGHT * 1001);
             if (grid == grdRowCount) SetSelectedTextRowSize();
             if (grid == grdColCount) SetSelectedTextColSize();
         }
@@ -90,8 +90,8 @@ namespace JalteLor.ToastXaml
         {
             // Offset / 72 gives the index of the top visible item. % 20 + 1 maps it into 1..20, so
             // 72072 gives 2.
-            int row = (int)(sclvRowCount.VerticalOffset / 72) % MAX_ROWCOL_COUNT + 1;
-            int col = (int)(sclvColCount.VerticalOffset / 72) % MAX_ROWCOL_COUNT + 1;
+            int row = (int)(sclvRowCount.VerticalOffset / SelectScrollViewer.SCROLLVIEWER_ITEM_HEIGHT) % MAX_ROWCOL_COUNT + 1;
+            int col = (int)(sclvColCount.VerticalOffset / SelectScrollViewer.SCROLLVIEWER_ITEM_HEIGHT) % MAX_ROWCOL_COUNT + 1;
             // Row and column are each 1..20. A handler must be attached before confirming.
             InsertExcel.Invoke(row, col);
             Common.GlobalConst.SAGER_REC_LOG(String.Format("点击确定，插入({0}*{1})表格", row, col), Common.GlobalConst.DebugLevelType.Info);
@@ -100,8 +100,8 @@ namespace JalteLor.ToastXaml
 
         private void Button_TouchDown(object sender, RoutedEventArgs e)
         {
-            int row = (int)(sclvRowCount.VerticalOffset / 72) % MAX_ROWCOL_COUNT + 1;
-            int col = (int)(sclvColCount.VerticalOffset / 72) % MAX_ROWCOL_COUNT + 1;
+            int row = (int)(sclvRowCount.VerticalOffset / SelectScrollViewer.SCROLLVIEWER_ITEM_HEIGHT) % MAX_ROWCOL_COUNT + 1;
+            int col = (int)(sclvColCount.VerticalOffset / SelectScrollViewer.SCROLLVIEWER_ITEM_HEIGHT) % MAX_ROWCOL_COUNT + 1;
             InsertExcel.Invoke(row, col);
             Common.GlobalConst.SAGER_REC_LOG(String.Format("点击确定，插入({0}*{1})表格", row, col), Common.GlobalConst.DebugLevelType.Info);
             WindowClosed();
@@ -113,7 +113,7 @@ namespace JalteLor.ToastXaml
             // When the view comes within 4 items of the end, one more item is appended per scroll
             // event, so the wheel never runs out going down. With 999 items the threshold is 995 *
             // 72 = 71640.
-            if (sclvRowCount.VerticalOffset >= (grdRowCount.Children.Count - 4) * 72)
+            if (sclvRowCount.VerticalOffset >= (grdRowCount.Children.Count - 4) * SelectScrollViewer.SCROLLVIEWER_ITEM_HEIGHT)
             {
                 // The next label continues the cycle from the last one, so after 20 comes 1.
                 int lastContent = int.Parse(((TextBlock)grdRowCount.Children[grdRowCount.Children.Count - 1]).Text);
@@ -127,7 +127,7 @@ namespace JalteLor.ToastXaml
         private void SetSelectedTextRowSize()
         {
             //设置选中的行的FontSize=30，字体加粗
-            int selectedRowNum = (int)(sclvRowCount.VerticalOffset / 72) + 1;
+            int selectedRowNum = (int)(sclvRowCount.VerticalOffset / SelectScrollViewer.SCROLLVIEWER_ITEM_HEIGHT) + 1;
 
             // All items are reset first, so only one value stays enlarged.
             foreach (TextBlock txt in grdRowCount.Children)
@@ -149,9 +149,9 @@ namespace JalteLor.ToastXaml
         {
             //添加行
             RowDefinition row = new RowDefinition();
-            // This 72 must match the divisor 72 and the 24 * 3 offset used elsewhere. Changing one
-            // alone shifts the value that is read back.
-            row.Height = new GridLength(72);
+            // The row height is the scroll viewer's item height, which its snapping and the
+            // value read back from the offset rest on.
+            row.Height = new GridLength(SelectScrollViewer.SCROLLVIEWER_ITEM_HEIGHT);
             grid.RowDefinitions.Add(row);
             TextBlock txt = new TextBlock();
             txt.Text = System.Convert.ToString(content);
@@ -167,7 +167,7 @@ namespace JalteLor.ToastXaml
         //列数工作面板
         private void sclvColCount_ScrollChanged(object sender, ScrollChangedEventArgs e)
         {
-            if (sclvColCount.VerticalOffset >= (grdColCount.Children.Count - 4) * 72)
+            if (sclvColCount.VerticalOffset >= (grdColCount.Children.Count - 4) * SelectScrollViewer.SCROLLVIEWER_ITEM_HEIGHT)
             {
                 int lastContent = int.Parse(((TextBlock)grdColCount.Children[grdColCount.Children.Count - 1]).Text);
                 AddScrollViewerItem(grdColCount, lastContent % MAX_ROWCOL_COUNT + 1, grdColCount.Children.Count);
@@ -180,7 +180,7 @@ namespace JalteLor.ToastXaml
         private void SetSelectedTextColSize()
         {
             //设置选中的列的FontSize=30，字体加粗
-            int selectedRowNum = (int)(sclvColCount.VerticalOffset / 72) + 1;
+            int selectedRowNum = (int)(sclvColCount.VerticalOffset / SelectScrollViewer.SCROLLVIEWER_ITEM_HEIGHT) + 1;
 
             foreach (TextBlock txt in grdColCount.Children)
             {
