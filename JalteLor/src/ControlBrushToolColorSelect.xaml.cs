@@ -33,8 +33,7 @@ namespace JalteLor
             {
                 // The slider maximum is 40, so the ratio lies in (0, 1]. For example, 6 gives 0.15
                 // and the minimum of 1 gives 0.025.
-                double aa = e.NewValue / 40.0;
-                ZalvaLor.GardeFenInkCanvas.WidthRatio = aa;
+                ZalvaLor.GardeFenInkCanvas.WidthRatio = e.NewValue / 40.0;
                 if (MainWindow.GetInstance().mainInkCanvas.strokeType == ZalvaLor.CustomStrokes.StrokeType.DiffusionStroke)
                 {
                     // Diffusion thickness scales with DefaultWidthRatio, so a value of 6 gives 3 ×

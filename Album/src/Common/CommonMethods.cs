@@ -539,8 +539,7 @@ namespace Album.common
         }
         public static System.Drawing.Bitmap ByteArrayToBitmap(byte[] data)
         {
-            byte[] _data = data;
-            MemoryStream ms = new MemoryStream(_data);
+            MemoryStream ms = new MemoryStream(data);
             System.Drawing.Bitmap img;
             using (System.Drawing.Image src = System.Drawing.Image.FromStream(ms))
                 img = new System.Drawing.Bitmap(src);
@@ -637,8 +636,7 @@ namespace Album.common
                 fileMap.ExeConfigFilename = System.Windows.Forms.Application.StartupPath + "\\QuareFen.exe.config";
                 System.Configuration.Configuration config = ConfigurationManager.OpenMappedExeConfiguration(fileMap, ConfigurationUserLevel.None);
                 AppSettingsSection appSection = (AppSettingsSection)config.AppSettings;
-                String CameraName = appSection.Settings[Key].Value;
-                return CameraName;
+                return appSection.Settings[Key].Value;
             }
             catch
             {
