@@ -51,6 +51,14 @@ namespace Tests
         }
 
         [Fact]
+        public void WobbleOnStraightStrokeIsNoCorner()
+        {
+            var points = Stroke(new Point(0, 0), new Point(400, 0));
+            points[40] = new Point(200, 6);
+            Assert.Single(RecCommon.get_lines(points));
+        }
+
+        [Fact]
         public void TooShortStrokeGivesNoLines()
         {
             Assert.Null(RecCommon.get_lines(new List<Point> { new Point(0, 0), new Point(1, 1), new Point(2, 2) }));

@@ -785,8 +785,8 @@ namespace RecFigureLib
         //这个判断，判断两个点是否为新的拐点
         public static Boolean is_inflection(BaseLine l, Point p1, Point p2)
         {
-            double angle1 = get_include_angle(l.get_start_point(), l.get_end_point(), p1);
-            double angle2 = get_include_angle(l.get_start_point(), l.get_end_point(), p2);
+            double angle1 = 180 - get_include_angle(l.get_start_point(), l.get_end_point(), p1);
+            double angle2 = 180 - get_include_angle(l.get_start_point(), l.get_end_point(), p2);
             // The second point turns less than 40 degrees and is more than 10 degrees straighter
             // than the first. The first point is then taken as a wobble rather than a corner.
             if (angle2 < MIN_ANGLE_INFLECTION && (angle1 - angle2) > MAX_ANGLE_REJUDGE_INFLECTION)
