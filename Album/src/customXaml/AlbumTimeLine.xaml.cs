@@ -127,12 +127,17 @@ namespace Album.customXaml
         }
 
         /// <summary>
-        /// Removes only the last two panel children and leaves myRes unchanged.
+        /// Removes the last segment and arrow, the item with the connector line before it, and the
+        /// item from myRes, then draws the end segment and arrow again while any album is left.
         /// </summary>
         public void DeleAlbum(MyItem MyItem)
         {
             //Delete the last line
             panel.Children.RemoveRange(panel.Children.Count - 2, 2);
+            panel.Children.RemoveRange(panel.Children.IndexOf(MyItem) - 1, 2);
+            myRes.Remove(MyItem);
+            if (myRes.Count > 0)
+                drawCenterLine();
         }
 
 
