@@ -31,8 +31,8 @@ namespace Album
     {
         /// <summary>
         /// Runs the scan-code share. It needs either a single selection or, in checkbox mode, a
-        /// non-empty multi-selection. Every return path sets shareFinised back to true, because
-        /// editCode_TouchUp ignores taps until then.
+        /// non-empty multi-selection. Every return path sets shareFinised back to true, as the
+        /// caller's finally does when it throws, because editCode_TouchUp ignores taps until then.
         /// </summary>
         private void shareCodeTimer_Tick()
         {
@@ -170,7 +170,14 @@ namespace Album
                 return;
             }
             shareFinised = false;
-            shareCodeTimer_Tick();
+            try
+            {
+                shareCodeTimer_Tick();
+            }
+            finally
+            {
+                shareFinised = true;
+            }
         }
 
 
