@@ -19,10 +19,10 @@ namespace JalteLor
         /// <param name="name"></param>
         public static void CloseIfExist(string name)
         {
-            // Each pass kills one match, then polls every 5 ms until IsExist finds none.
-            while (IsExist(name))
+            // Each pass kills one match, then polls every 5 ms until IsExist finds none or a kill
+            // fails.
+            while (IsExist(name) && Close(name))
             {
-                Close(name);
                 Thread.Sleep(5);
             }
         }
@@ -63,7 +63,7 @@ namespace JalteLor
             }
         }
 
-        private static void Close(string name)
+        private static bool Close(string name)
         {
             try
             {
@@ -71,7 +71,7 @@ namespace JalteLor
                 var process = Process.GetProcessesByName(processName);
                 if (process == null || process.Length < 1)
                 {
-                    return;
+                    return true;
                 }
 
                 UIUtil.OnDispatcher(() =>
@@ -79,10 +79,12 @@ namespace JalteLor
                     // Kills only the first exact-name match; CloseIfExist repeats for the rest.
                     process[0].Kill();
                 });
+                return true;
             }
             catch (Exception ae)
             {
                 GlobalConst.DevDebug(ae.ToString());
+                return false;
             }
         }
 
