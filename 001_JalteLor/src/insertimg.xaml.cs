@@ -599,7 +599,7 @@ namespace JalteLor
             }
             else
             {
-                ic.imageSelect.Source = ImageConvert.BitmapToBitmapImage(JalteLor.Properties.Resources.ic_picture_no_select_48x48);
+                ic.imageSelect.Source = ImageConvert.BitmapToBitmapImage(JalteLor.Properties.Resources.ic_picture_select_48x48);
                 selectImgs.Add(imgPath);
                 insertInfo.Content = "已选择" + selectImgs.Count + "张图";
             }
