@@ -280,7 +280,7 @@ namespace JalteLor.ToastXaml
                     ious.Add(this.uploadPDFPath);
                     GlobalConst.SAGER_REC_LOG("------------uploadPDFPath" + uploadPDFPath + "------------port" + port + "======sender:" + sender + "======mailTopic:" + mailTopic + "======content:" + content + "======mailSendServer:" + mailSendServer);
                     flog = RestfulServiceHelper.syncInvokeIncSendMail(
-                                "http://mailshare.example/GardeFenRestfulServices",
+                                "https://mailshare.example/GardeFenRestfulServices",
                                 "shareWithEmail.json",
                                 dic,
                                 addresses,
@@ -346,7 +346,7 @@ namespace JalteLor.ToastXaml
                     List<string> ious = new List<string>();
                     ious.Add(this.uploadPDFPath);
                     flog = RestfulServiceHelper.syncInvokeIncSendMail(
-                                "http://203.0.113.10:80/GardeFenRestfulServices",
+                                "https://203.0.113.10/GardeFenRestfulServices",
                                 "shareWithEmail.json",
                                 dic,
                                 addresses,
